@@ -1,0 +1,7 @@
+public class Seasons : SeasonsBase
+{
+	public static void Init()
+	{
+		Init( null, () => GameData.Save( true) );
+	}
+}

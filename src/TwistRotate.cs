@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class TwistRotate : MonoBehaviour
+{
+    public float rotationScale = 1.0f;
+
+	private Transform xForm;
+
+	private Vector2 v2;
+
+	// Use this for initialization
+	void Awake ()
+	{
+		xForm = transform;
+	}
+
+	// Update is called once per frame
+	void Update ()
+	{
+		if (Input.touchCount < 2)
+			return;
+
+		v2 = Input.GetTouch(0).position - Input.GetTouch(1).position;
+		// Angle of the line between the two touches from Atan2, in radians (-π..π), scaled by
+		// rotationScale.
+		float angle = Mathf.Atan2(v2.y, v2.x);
+
+		xForm.localEulerAngles = new Vector3(0, 0, angle * rotationScale);
+	}
+}
