@@ -7,7 +7,7 @@ public class CostumePreviewObject : ItemPreviewObject
 
     public override void Initialize()
     {
-        this.costume = GetComponentInChildren<Costume>();
+        this.costume = GetComponentInChildren<Costume>(true);
         this.pivot = GetComponent<Pivot>();
     }
 

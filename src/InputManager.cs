@@ -26,6 +26,7 @@ public class InputManager : MonoBehaviour
 
     void Awake()
     {
+        instance = this;
         steeringInputValue = 0;
         steering = false;
         inFlip = false;

@@ -414,7 +414,7 @@ public class PackScreen : MonoBehaviour
 			}
 			if (products.ContainsKey (pack.productID)) {
 				packPrice = products [pack.productID].priceAmountMicros;
-				buyBtn.GetComponentInChildren<Text>().text = products[pack.productID].price;
+				buyBtn.GetComponentInChildren<Text>(true).text = products[pack.productID].price;
 			}
 			UpdateState ();
 		});

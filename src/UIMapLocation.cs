@@ -143,11 +143,11 @@ public class UIMapLocation : MonoBehaviour
             progressionLine.SetFill(value);
     }
 
-    public void SetLocked(bool locked, bool newUnlock)
+    public void SetLocked(bool locked, bool animate)
     {
         if (locked)
             locationUnlockedTween.Reset(true);
-        else if (newUnlock)
+        else if (animate)
             locationUnlockedTween.Play();
         else
             locationUnlockedTween.SetProgress(1f);

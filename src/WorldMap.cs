@@ -187,7 +187,7 @@ public class WorldMap : MonoBehaviour
     {
         ThemeInfo.SetThemePreference(ThemeInfo.currentIndex);
         StartScreen.quickStart = startGame;
-        GameManager.instance.GoToScene(GameManager.Scene.Gameplay);
+        GameManager.instance.GoToScene(2);
     }
 
     void Back()
@@ -282,7 +282,6 @@ public class WorldMap : MonoBehaviour
         var tex = new Texture2D(2, 2);
 
         byte[] fileData = file.bytes;
-        tex.LoadRawTextureData(fileData);
         tex.LoadImage(fileData);
 
         Rect rect = new Rect(0, 0, tex.width, tex.height);
@@ -614,6 +613,7 @@ public class WorldMap : MonoBehaviour
 
     public void OpenMap(int openLocation = -1)
     {
+        gameObject.SetActive(true);
         if (!setup)
             Setup();
 
@@ -1029,7 +1029,7 @@ public class WorldMap : MonoBehaviour
                 case MapMilestone.Type.Costume:
                 {
                     CostumeItemInfo costume = CostumeInfoSet.instance.GetData(data.value);
-                    var type = costume.driver == 0 ? ItemPreviewSystem.ItemType.Costume0 : ItemPreviewSystem.ItemType.Costume1;
+                    var type = costume.driver == 0 ? ItemPreviewSystem.ItemType.MaleCostume : ItemPreviewSystem.ItemType.FemaleCostume;
                     sprite = ItemPreviewSystem.instance.CreateItemSprite(type, costume.index, 512);
                     tag = costume.label;
                     image.color = Color.white;

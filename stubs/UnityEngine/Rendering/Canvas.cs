@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: Canvas (state only)
+namespace UnityEngine {
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+	public sealed class Canvas : Behaviour {
+		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
+		public int sortingOrder { get; set; }
+	}
+}

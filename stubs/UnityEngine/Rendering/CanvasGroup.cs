@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine: CanvasGroup (alpha and interaction flags; Selectable.IsInteractable reads them)
+namespace UnityEngine {
+	public sealed class CanvasGroup : Behaviour {
+		public float alpha { get; set; } = 1;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for the Unity engine: Shader (every shader name exists; global properties are kept)
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public sealed class Shader : Object {
+		static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+		static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
+
+		public static Shader Find(string name) {
+			if (!shaders.TryGetValue(name, out Shader s)) shaders[name] = s = new Shader { name = name };
+			return s;
+		}
+
+		public static int PropertyToID(string name) {
+			if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
+			return id;
+		}
+
+		internal static T Get<T>(Dictionary<int, object> d, int id, T def) { return d.TryGetValue(id, out object v) ? (T)v : def; }
+
+		public static void SetGlobalColor(string name, Color value) { globals[PropertyToID(name)] = value; }
+		public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
+		public static void SetGlobalVector(string name, Vector4 value) { globals[PropertyToID(name)] = value; }
+		public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
+		public static Color GetGlobalColor(string name) { return Get(globals, PropertyToID(name), Color.clear); }
+	}
+}
