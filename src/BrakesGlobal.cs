@@ -14,5 +14,6 @@ public class BrakesGlobal : Global {
 		base.Awake();
 		Seasons.Init();
 		CloudSettings.Setup();
+		BrakesOffers.Setup();
 	}
 }

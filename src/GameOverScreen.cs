@@ -667,6 +667,8 @@ public class GameOverScreen : MonoBehaviour
 		if(wasChallengingReplay && BrakesReplayManager.currentReplay.distance < BrakesReplayManager.ghostReplay.distance) {
 			ShowRetryGhostPopup();
 		}
+		else
+			BrakesOffers.ShowAnOffer(popupRewardDialog, ShowFeedbackText, EnableInteraction);
 	}
 
 	/// <summary>
@@ -819,6 +821,19 @@ public class GameOverScreen : MonoBehaviour
 			},
 			(banner) => {
 				return MissionsSystem.Allowed();
+			}
+		);
+
+		mapBanner = banners.AddBanner(
+			  BannerSystem.BannerType.Promo,
+			  "Map",
+			  () => {
+				Analytics.GameOverBanner("MapBanner", true);
+				viewedMap = true;
+				GameManager.instance.worldMap.OpenMap();
+			},
+			(banner) => {
+				return !viewedMap && GameData.GetTravelledDistanceTotal() > GameData.GetAppliedDistanceTotal();
 			}
 		);
 

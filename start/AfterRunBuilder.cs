@@ -7,7 +7,7 @@ using static SceneKit;
 public static class AfterRunBuilder
 {
 	static readonly string[] bannerNames = {
-		"EarnCoins", "PrizeBanner", "RemoveAds", "xPromo", "RaceGhost", "WatchReplay", "MissionsBanner", "EarnLMG", "EarnMissile", "EarnShield"
+		"EarnCoins", "PrizeBanner", "RemoveAds", "xPromo", "RaceGhost", "WatchReplay", "MissionsBanner", "Map", "EarnLMG", "EarnMissile", "EarnShield"
 	};
 
 	public static void Build(Transform hud) {
