@@ -91,7 +91,7 @@ public static class Analytics
 			// On resume, moves the screen start time forward by the length of the pause so time
 			// spent in the background is not counted. For example, a screen opened at 10:00:00,
 			// paused at 10:00:20 and resumed at 10:01:20 is treated as opened at 10:01:00.
-			lastScreenTime -= DateTime.UtcNow - pauseTime;
+			lastScreenTime += DateTime.UtcNow - pauseTime;
 		}
 	}	
 

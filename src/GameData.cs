@@ -29,7 +29,7 @@ public static class GameData {
 	public static event Action gameLoaded;
 
 	static SaveData data = new SaveData();
-	static bool loaded, newSave, subscribed;
+	static bool loaded, newSave, subscribed, applied;
 	static float revivedFrom;
 
 	public static void Load() {
@@ -44,8 +44,10 @@ public static class GameData {
 		else
 			data = JsonUtility.FromJson<SaveData>(json);
 		MissionsSystem.Read(data.missions);
+		applied = false;
 		if (!subscribed) {
 			StoreManager.TransactionUpdateEvent += OnTransactionUpdate;
+			GameManager.onGameStarted += OnRunStarted;
 			subscribed = true;
 		}
 		loaded = true;
@@ -104,7 +106,11 @@ public static class GameData {
 		}
 	}
 
+	/// <summary>Once a run: the after-run screen shown again adds nothing.</summary>
 	public static void ApplySessionStats() {
+		if (applied)
+			return;
+		applied = true;
 		AddDistance(travelledDistance - revivedFrom);
 		revivedFrom = 0;
 		data.best = Mathf.Max(data.best, travelledDistance);
@@ -117,9 +123,18 @@ public static class GameData {
 			data.vehicle = data.trialPrev;
 	}
 
+	/// <summary>Once applied, the run's distance stays for the after-run screens until the next run starts.</summary>
 	public static void ResetSessionStats() {
-		travelledDistance = thrownDistance = 0;
+		if (!applied)
+			travelledDistance = 0;
+		thrownDistance = 0;
 		coinsCollected = 0;
+	}
+
+	static void OnRunStarted() {
+		if (revivedFrom == 0)
+			travelledDistance = 0;
+		applied = false;
 	}
 
 	/// <summary>The next run goes on from this distance; only the part beyond it is added to the total.</summary>

@@ -29,16 +29,18 @@ public class SeasonsBase {
 	static readonly List<Season> seasons = new List<Season>();
 	static Action saveGame;
 
-	/// <summary>A null list loads every season asset under Resources/Seasons.</summary>
+	/// <summary>Replaces the season list; a null list loads every season asset under Resources/Seasons.</summary>
 	public static void Init(SeasonsObjectBase[] list, Action saveGame) {
 		SeasonsBase.saveGame = saveGame;
+		seasons.Clear();
 		foreach (SeasonsObjectBase s in list ?? Resources.LoadAll<SeasonsObjectBase>("Seasons")) {
 			s.BuildSeason();
 			seasons.Add(s.season);
 		}
 	}
 
-	/// <summary>Starts each season whose [start, end) holds now and ends each one that no longer does.</summary>
+	/// <summary>Sets up each season whose [start, end) holds now (starting it once, remembered across launches)
+	/// and ends each one that no longer does.</summary>
 	public static void Update() {
 		DateTime now = DateTime.Now;
 		foreach (Season s in seasons) {
@@ -46,9 +48,11 @@ public class SeasonsBase {
 			bool inside = now >= s.start && now < s.end;
 			if (inside && !s.active) {
 				s.active = true;
-				PlayerPrefs.SetInt(key, 1);
 				s.onSetup();
-				s.onStart(PlayerPrefs.Save);
+				if (PlayerPrefs.GetInt(key, 0) == 0) {
+					PlayerPrefs.SetInt(key, 1);
+					s.onStart(PlayerPrefs.Save);
+				}
 			}
 			else if (!inside && (s.active || PlayerPrefs.GetInt(key, 0) == 1)) {
 				s.active = false;

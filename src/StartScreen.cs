@@ -101,9 +101,7 @@ public class StartScreen : MonoBehaviour
 			HUDManager.instance.GoToScreen( HUDManager.Screen.Settings );
 		});
 
-		// Looks up the same "SettingsButton" object as landingSettingsButton, so this adds a
-		// second listener to that button.
-		powerupButton =  landingUI.transform.Find("SettingsButton").GetComponent<Button>();
+		powerupButton =  landingUI.transform.Find("PowerupButton").GetComponent<Button>();
 		powerupButton.onClick.AddListener (() => {
 			powerupButton.interactable = false;
 			AudioManager.instance.PlaySoundEffect( AudioManager.SoundType.UI_Select );
@@ -165,8 +163,7 @@ public class StartScreen : MonoBehaviour
 
 		TimeSpan presentCooldown = GameData.TimeToNextPresent();
 		Text cooldownDisplay = splashUI.transform.Find("Present/Text").GetComponent<Text>();
-		// Shows ready when the minutes part is zero, so e.g. 2h 0m also reads as ready.
-		if(presentCooldown.Minutes > 0)
+		if(presentCooldown > TimeSpan.Zero)
 			cooldownDisplay.text = Translation.Format("gameoverscreen.tillnextpresent", presentCooldown.Hours, presentCooldown.Minutes);
 		else
 			cooldownDisplay.text = Translation.Get("common.ready");
@@ -188,12 +185,12 @@ public class StartScreen : MonoBehaviour
 
 		Gamepad.bListenForDraranorSecretCode = true;
 
-        activePowerupDisplay = new PowerupSelectScreen.ActivePowerupDisplay(transform.Find("Main/ButtonRow/Start"));
+        activePowerupDisplay = new PowerupSelectScreen.ActivePowerupDisplay(transform.Find("Main/ButtonRow/Start2"));
 
-        transform.Get<Button>("Main/ButtonRow/Start/Empty").Set(()=> {
+        transform.Get<Button>("Main/ButtonRow/Start2/Empty").Set(()=> {
 			HUDManager.instance.GoToScreen( HUDManager.Screen.PowerupSelectScreen );
 		});
-		transform.Get<Button>("Main/ButtonRow/Start/Add").Set(()=> {
+		transform.Get<Button>("Main/ButtonRow/Start2/Add").Set(()=> {
 			HUDManager.instance.GoToScreen( HUDManager.Screen.PowerupSelectScreen );
 		});
 

@@ -21,9 +21,9 @@ public class TwistRotate : MonoBehaviour
 			return;
 
 		v2 = Input.GetTouch(0).position - Input.GetTouch(1).position;
-		// Angle of the line between the two touches from Atan2, in radians (-π..π), scaled by
+		// Angle of the line between the two touches from Atan2, in degrees (-180..180), scaled by
 		// rotationScale.
-		float angle = Mathf.Atan2(v2.y, v2.x);
+		float angle = Mathf.Atan2(v2.y, v2.x) * Mathf.Rad2Deg;
 
 		xForm.localEulerAngles = new Vector3(0, 0, angle * rotationScale);
 	}

@@ -598,6 +598,7 @@ public class WorldMap : MonoBehaviour
     IEnumerator ShowLocationUnlock(ThemeMapDatabase.MapLocation location)
     {
         unlockPostcard.Show(location);
+        yield return new WaitUntil(() => unlockPostcard.active);
 
         while (unlockPostcard.active)
             yield return null;
@@ -628,6 +629,7 @@ public class WorldMap : MonoBehaviour
             GameData.GetAppliedDistanceTotal() < ThemeMapDatabase.instance.GetFurthestDistance()) // didn't find the end of maps yet
         {
             ShowDistanceUpdate();
+            return;
         }
         else
         {

@@ -27,6 +27,7 @@ public static class Commands
 		case "touch":
 			string[] xy = arg.Split(' ');
 			EngineHost.SetTouch(new Vector2(Number(xy[0]), Number(xy[1])));
+			EngineHost.SetSecondTouch(xy.Length > 3 ? new Vector2(Number(xy[2]), Number(xy[3])) : null);
 			break;
 		case "release":
 			EngineHost.ReleaseTouch();

@@ -14,7 +14,8 @@ public static class GameScene
 		Add<BoxCollider>(world, "CarSpawnPoint/Ground").transform.localScale = new Vector3(10f, 0.1f, 10f);
 		Node(world, "StartPositionRider");
 		Node(world, "CameraSpawnPositionRider").transform.localPosition = new Vector3(0f, 3f, -7f);
-		Add<BoxCollider>(world, "EasterEggTrigger").transform.localPosition = new Vector3(0f, 1.5f, 0f);
+		// In the middle of the menu camera's portrait view: a tap at the screen's centre hits it.
+		Add<BoxCollider>(world, "EasterEggTrigger").transform.localPosition = new Vector3(3f, 2f, 0f);
 		WorldBuilder builder = Add<WorldBuilder>(world, "WorldBuilder");
 		builder.transform.localPosition = new Vector3(0f, 0f, -10f);
 		builder.sectionPrefab = Prefabs.sectionPrefab;
@@ -80,6 +81,7 @@ public static class GameScene
 	static void InRunScreens(Transform hud) {
 		Transform game = Screen(hud, HUDManager.Screen.Game);
 		Button(game, "Pause");
+		Button(game, "Screenshot", "Screenshot").onClick.AddListener(() => GameManager.instance.ScreenshotMode());
 		SpeedoNeedle needle = Add<SpeedoNeedle>(game, "Speedo/Needle");
 		needle.peakVelocity = 60f;
 		needle.needleMin = 120f;

@@ -11,7 +11,6 @@ public static class MapBuilder
 
 	/// <summary>Builds the map's root object (inactive) and returns its WorldMap.</summary>
 	public static WorldMap Build() {
-		// WorldMap reads the logo as raw 2×2 pixels before decoding it: blank ones.
 		GameObject root = Inactive(Node(null, "WorldMap"));
 		WorldMap map = Add<WorldMap>(root);
 		map.database = ThemeMapDatabase.instance;
@@ -27,8 +26,11 @@ public static class MapBuilder
 		for (int i = 0; i < locations.Length; i++)
 			Location(area.content, locations[i].id, i - locations.Length / 2f, i == 0, i == locations.Length - 1);
 		Transform markers = Node(area.content, "Milestones").transform;
-		foreach (string type in Enum.GetNames(typeof(MapMilestone.Type)))
-			Node(Inactive(Add<Image>(markers, type).gameObject).transform, "Locked");
+		foreach (string type in Enum.GetNames(typeof(MapMilestone.Type))) {
+			Transform marker = Inactive(Add<Image>(markers, type).gameObject).transform;
+			Label(marker, "Type", type);
+			Inactive(Label(marker, "Locked", "Locked").gameObject);
+		}
 		Add<Image>(area.content, "LineEndCap");
 
 		Button(canvas, "Back", "Back");

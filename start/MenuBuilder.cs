@@ -9,7 +9,10 @@ public static class MenuBuilder
 	public static void Build(Transform hud) {
 		Transform menu = GameScene.Screen(hud, HUDManager.Screen.MainMenu);
 		StartScreen start = Add<StartScreen>(menu, null);
-		Add<Animator>(menu, null).AddEvent("OpenMain", 0.5f, "onAnimationInOver");
+		// The menu's animation ends both after "OpenMain" and after each showing of the menu.
+		Animator anim = Add<Animator>(menu, null);
+		anim.AddEvent("OpenMain", 0.5f, "onAnimationInOver");
+		anim.AddEvent("", 0.5f, "onAnimationInOver");
 		start.easterEggMask = LayerMask.GetMask("Default");
 		start.challengeScreen = Challenge(hud);
 
@@ -21,17 +24,21 @@ public static class MenuBuilder
 		Add<Image>(note, "Icon");
 		foreach (string b in new[] { "SettingsButton", "IAPShopButton", "AutoRecordButton", "CompassButton" })
 			Button(main, b, b);
+		// No script wires the map button: the scene's own listener opens the map over the menu.
+		Button(main, "MapButton", "Map").onClick.AddListener(() => GameManager.instance.worldMap.OpenMap());
 		Node(main, "ButtonRow/Customization");
 		Button(main, "ButtonRow/Garage/Play", "Garage");
-		Button(main, "ButtonRow/Start/Empty");
-		Button(main, "ButtonRow/Start/Add");
+		Node(main, "ButtonRow/Start");
+		Button(main, "ButtonRow/Start2/Empty", "Power-ups");
+		Button(main, "ButtonRow/Start2/Add", "Add power-up");
 		Button(main, "ButtonRow/Start2/Play", "Play");
 		Transform special = Add<SpecialWindow>(main, "ButtonRow/Start2/Special").transform;
 		foreach (string ability in new[] { "Money", "Missiles", "Shield", "LMG", "Armor" })
-			Node(special, ability);
+			Label(special, ability, ability);
 
 		Transform landing = Node(menu, "Landing").transform;
 		Button(landing, "SettingsButton", "Settings");
+		Button(landing, "PowerupButton", "Power-ups");
 		Button(landing, "Play", "Play");
 
 		Transform splash = Node(menu, "Splash").transform;

@@ -97,6 +97,8 @@ public static class Prefabs
 		go.layer = LayerMask.NameToLayer("Vehicle");
 		Vehicle v = Add<Vehicle>(go);
 		v.rBody = Add<Rigidbody>(go);
+		// Stands in for the ground under the wheels (no collisions here): the parked car's bumps can't sink it.
+		v.rBody.constraints = RigidbodyConstraints.FreezePositionY;
 		Add<BoxCollider>(go);
 		Add<MeshRenderer>(go.transform, "Body/Mesh/Body");
 		for (int i = 0; i < points.Length; i++)

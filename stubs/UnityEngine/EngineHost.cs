@@ -33,6 +33,7 @@ namespace UnityEngine {
 
 		public static void SetTouch(Vector2 pixelPos) => Input.SetTouch(pixelPos);
 		public static void ReleaseTouch() => Input.ReleaseTouch();
+		public static void SetSecondTouch(Vector2? pixelPos) => Input.SetSecondTouch(pixelPos);
 		public static void PressButton(string name) => Input.PressButton(name);
 		public static void PressKey(KeyCode key) => Input.PressKey(key);
 		public static void SetAxis(string name, float value) => Input.SetAxis(name, value);

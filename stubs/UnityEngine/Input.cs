@@ -17,6 +17,9 @@ namespace UnityEngine {
 	public static class Input {
 		static bool s_HostDown, s_Touched, s_WasDown, s_Down;
 		static Vector2 s_HostPos, s_Pos;
+		static Vector2? s_HostPos1;
+		static bool s_Down1;
+		static Vector2 s_Pos1;
 		static Touch[] s_Touches = new Touch[0];
 		static HashSet<string> s_PendingButtons = new HashSet<string>(), s_Buttons = new HashSet<string>();
 		static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>(), s_Keys = new HashSet<KeyCode>();
@@ -38,7 +41,9 @@ namespace UnityEngine {
 		public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key);
 
 		internal static void SetTouch(Vector2 p) { s_HostDown = true; s_Touched = true; s_HostPos = p; }
-		internal static void ReleaseTouch() { s_HostDown = false; }
+		internal static void ReleaseTouch() { s_HostDown = false; s_HostPos1 = null; }
+		/// <summary>Finger 1 down or moved at p (null lifts it); it counts only while finger 0 is down.</summary>
+		internal static void SetSecondTouch(Vector2? p) { s_HostPos1 = p; }
 		internal static void PressButton(string name) => s_PendingButtons.Add(name);
 		internal static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
 		internal static void SetAxis(string name, float v) { s_Axes[name] = v; }
@@ -54,12 +59,20 @@ namespace UnityEngine {
 				var ph = !s_Down ? TouchPhase.Ended : !s_WasDown ? TouchPhase.Began : s_Pos != prev ? TouchPhase.Moved : TouchPhase.Stationary;
 				s_Touches = new[] { new Touch { position = s_Pos, deltaPosition = ph == TouchPhase.Began ? Vector2.zero : s_Pos - prev, deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = ph } };
 			} else s_Touches = new Touch[0];
+			bool was1 = s_Down1;
+			s_Down1 = s_HostPos1.HasValue && s_Touches.Length > 0;
+			if (s_Down1 || was1 && s_Touches.Length > 0) {
+				var ph1 = !s_Down1 ? TouchPhase.Ended : !was1 ? TouchPhase.Began : s_HostPos1.Value != s_Pos1 ? TouchPhase.Moved : TouchPhase.Stationary;
+				if (s_Down1) s_Pos1 = s_HostPos1.Value;
+				s_Touches = new[] { s_Touches[0], new Touch { fingerId = 1, position = s_Pos1, deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = ph1 } };
+			}
 			(s_Buttons, s_PendingButtons) = (s_PendingButtons, s_Buttons); s_PendingButtons.Clear();
 			(s_Keys, s_PendingKeys) = (s_PendingKeys, s_Keys); s_PendingKeys.Clear();
 		}
 		internal static void Reset() {
 			s_HostDown = s_Touched = s_WasDown = s_Down = false;
 			s_HostPos = s_Pos = Vector2.zero; s_Touches = new Touch[0];
+			s_HostPos1 = null; s_Down1 = false;
 			s_PendingButtons.Clear(); s_Buttons.Clear(); s_PendingKeys.Clear(); s_Keys.Clear(); s_Axes.Clear();
 		}
 	}

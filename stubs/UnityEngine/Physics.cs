@@ -17,7 +17,23 @@ namespace UnityEngine {
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignore[layer1, layer2];
 		// Queries find nothing: there is no physics world.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { hitInfo = default; return false; }
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => false;
+		/// <summary>A ray (as from Camera.ScreenPointToRay) hits the active, enabled box colliders on the mask's layers.</summary>
+		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+			Array.Exists(Object.FindObjectsOfType<BoxCollider>(), c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && Hits(c, ray, maxDistance));
+
+		static bool Hits(BoxCollider c, Ray ray, float maxDistance) {
+			Transform t = c.transform;
+			Vector3 o = t.InverseTransformPoint(ray.origin) - c.center, d = t.InverseTransformPoint(ray.origin + ray.direction) - c.center - o;
+			float near = 0f, far = maxDistance;
+			for (int i = 0; i < 3; i++) {
+				float h = c.size[i] * 0.5f;
+				if (d[i] == 0f) { if (Mathf.Abs(o[i]) > h) return false; continue; }
+				float a = (-h - o[i]) / d[i], b = (h - o[i]) / d[i];
+				near = Mathf.Max(near, Mathf.Min(a, b));
+				far = Mathf.Min(far, Mathf.Max(a, b));
+			}
+			return near <= far;
+		}
 	}
 
 	public struct RaycastHit {

@@ -19,6 +19,7 @@ public static class Host
 			registered = true;
 		}
 		GameData.Load();
+		typeof(StartScreen).GetField("showSplash", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		SceneManager.LoadScene(0);
 		RunUntil(() => SceneManager.GetActiveScene().buildIndex == 2 && HUDManager.instance != null, 30);
 	}
