@@ -246,6 +246,24 @@ public static class GameData {
 	public static int GetTotalLMGCount() { return data.lmg; }
 	public static int GetTotalRocketCount() { return data.rockets; }
 
+	/// <summary>Takes one held power-up for a run; false when none is held.</summary>
+	public static bool UsePowerup(Vehicle.Ability ability) {
+		switch (ability) {
+			case Vehicle.Ability.Armor: return Take(ref data.armor);
+			case Vehicle.Ability.Shield: return Take(ref data.shield);
+			case Vehicle.Ability.LMG: return Take(ref data.lmg);
+			case Vehicle.Ability.Missiles: return Take(ref data.rockets);
+		}
+		return false;
+	}
+
+	static bool Take(ref int count) {
+		if (count <= 0)
+			return false;
+		count--;
+		return true;
+	}
+
 	// Trial
 
 	public static bool IsTrialAvailable() {

@@ -636,8 +636,7 @@ public class GameOverScreen : MonoBehaviour
 		}
 
 		TimeSpan till = GameData.TimeToNextPresent();
-		// Only Minutes is tested, so a wait of, say, 2h 00m also shows "READY!".
-		presentNextRewardText.text = till.Minutes > 0 ? Translation.Format("gameoverscreen.tillnextpresent", till.Hours, till.Minutes) : "READY!";
+		presentNextRewardText.text = till > TimeSpan.Zero ? Translation.Format("gameoverscreen.tillnextpresent", till.Hours, till.Minutes) : "READY!";
 
 		shareMenuRoot = transform.Find("ShareMenu/Dialog/Options");
 

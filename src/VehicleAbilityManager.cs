@@ -11,6 +11,7 @@ public class VehicleAbilityManager : MonoBehaviour {
 	public static event Action<Vehicle.Ability, bool> onPickupStatusChanged;
 
 	static Dictionary<Vehicle.Ability, int> pending = new Dictionary<Vehicle.Ability, int>();
+	static HashSet<Vehicle.Ability> items = new HashSet<Vehicle.Ability>();
 	Dictionary<Vehicle.Ability, float> active = new Dictionary<Vehicle.Ability, float>();
 	Vehicle vehicle;
 
@@ -24,22 +25,16 @@ public class VehicleAbilityManager : MonoBehaviour {
 		pending[ability] = s + seconds;
 	}
 
+	/// <summary>Equips a held power-up for the next run; one is used up when the run starts.</summary>
 	public void SetIAPItemDuration(Vehicle.Ability ability) {
-		if (HeldCount(ability) > 0)
-			SetAdDuration(ability, IAP_ITEM_DURATION);
-	}
-
-	static int HeldCount(Vehicle.Ability a) {
-		switch (a) {
-			case Vehicle.Ability.Armor: return GameData.GetTotalArmorCount();
-			case Vehicle.Ability.Shield: return GameData.GetTotalShieldCount();
-			case Vehicle.Ability.LMG: return GameData.GetTotalLMGCount();
-			case Vehicle.Ability.Missiles: return GameData.GetTotalRocketCount();
-		}
-		return 0;
+		items.Add(ability);
 	}
 
 	public void SetupAbilities() {
+		foreach (Vehicle.Ability a in items)
+			if (GameData.UsePowerup(a))
+				SetAdDuration(a, IAP_ITEM_DURATION);
+		items.Clear();
 		foreach (KeyValuePair<Vehicle.Ability, int> p in pending) {
 			active[p.Key] = p.Value;
 			Raise(p.Key, true);

@@ -68,7 +68,7 @@ public class AfterRunTests
 		string[] s = Start(data, landing, out errors, [.. present, "screen", "tap " + GO + "BottomRowButtons/Restart", "wait 1", "tap HUD/VehicleTrial/Decline", "wait 1", "screen",
 			"tap " + GO + "BottomRowButtons/Restart", "wait 5", "crash", "wait 3", "screen", "tap " + GO + "Compass", "wait 1", "tap HUD/Missions/Back", "wait 2", "screen"]);
 		Assert.DoesNotContain("Distances/Best", s[1]);
-		Assert.Matches("Present/Text: (READY!|Next present in 5h 59m)\n", s[1]);
+		Assert.Matches("Present/Text: Next present in (6h 0m|5h 59m)\n", s[1]);
 		Assert.Equal(Last(s[1]), Last(s[2]));
 		int best = Last(s[3]);
 		Assert.True(best > Last(s[1]));
@@ -194,10 +194,9 @@ public class AfterRunTests
 		Assert.Contains("HUD/Present/PrizeBanner/Root/Button [button]", s[2]);
 		Assert.DoesNotContain("OpenPresent [button]", s[2]);
 		Assert.Contains("PresentCollected {currency=coins, ammount=200}", errors);
-		System.Threading.Thread.Sleep(1000);
 		s = Start(data, landing, out errors, "screen");
 		Assert.StartsWith("2\nhud GameOver", s[1]);
-		Assert.Contains("Present/Text: Next present in 5h 59m\n", s[1]);
+		Assert.Matches("Present/Text: Next present in (6h 0m|5h 59m)\n", s[1]);
 		Assert.Contains("Coins/Text: 200\n", s[1]);
 	}
 

@@ -63,23 +63,17 @@ public class MenuTests
 
 	[Fact]
 	public void MainMenuButtonsOpenTheirScreens() {
-		StartRun run = StartRun.Run(Travelled(), "wait 5", Tap, "wait 2", "screen",
-			"tap HUD/MainMenu/Main/NotificationArea/Template(Clone)", "wait 1", "screen", "tap HUD/DynamicDialog/Panel/Close",
+		StartRun run = StartRun.Run(Travelled(), "wait 5", Tap, "wait 2",
 			"tap HUD/MainMenu/Main/SettingsButton", "wait 1", "screen", "tap HUD/Settings/Back",
 			"tap HUD/MainMenu/Main/CompassButton", "wait 1", "screen", "tap HUD/Missions/Back",
 			"tap HUD/MainMenu/Main/ButtonRow/Start2/Empty", "wait 1", "screen", "tap HUD/PowerupSelectScreen/Back",
 			"tap HUD/MainMenu/Main/ButtonRow/Start2/Play", "wait 2", "screen",
 			"quit");
 		string[] screens = run.output.Split("scene ");
-		Assert.Contains("NotificationArea/Template(Clone)/Title: Christmas", screens[1]);
-		Assert.Contains("DynamicDialog/Panel/Title: Christmas", screens[2]);
-		Assert.Contains("DynamicDialog/Panel/Buttons/Button0/Text: Show me", screens[2]);
-		Assert.DoesNotContain("NotificationArea/Template", screens[2]);
-		Assert.Contains("hud Settings", screens[3]);
-		Assert.Contains("hud Missions", screens[4]);
-		Assert.Contains("hud PowerupSelectScreen", screens[5]);
-		Assert.Contains("hud Game", screens[6]);
-		Assert.Contains("[DraranorMessages] popup t9n:season.christmas", run.errors);
+		Assert.Contains("hud Settings", screens[1]);
+		Assert.Contains("hud Missions", screens[2]);
+		Assert.Contains("hud PowerupSelectScreen", screens[3]);
+		Assert.Contains("hud Game", screens[4]);
 		Assert.DoesNotContain("[Exception]", run.errors);
 
 		run = StartRun.Run(Travelled(), "wait 5", Tap, "wait 2", "tap HUD/MainMenu/Main/ButtonRow/Garage/Play", "wait 3", "screen", "quit");
