@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,12 +12,19 @@ public class PackTests
 {
 	static StringWriter errors;
 
-	/// <summary>A save (fresh by default) up to the menu, the service lines captured, the Christmas season set (null: as dated).</summary>
+	/// <summary>A save (fresh by default) up to the menu, the service lines captured, and the Christmas
+	/// season dated around today or long ago (null: as shipped).</summary>
 	static void Boot(bool? christmas = false, string data = null) {
 		Console.SetError(errors = new StringWriter());
 		Host.Boot(data);
-		if (christmas.HasValue)
-			SeasonsBase.Get("Christmas").active = christmas.Value;
+		if (christmas.HasValue) {
+			BrakesSeason xmas = UnityEngine.Object.Instantiate(Resources.Load<BrakesSeason>("Seasons/Christmas"));
+			DateTime start = DateTime.Now.Date.AddDays(christmas.Value ? -1 : -400);
+			xmas.startDate = start.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+			xmas.endDate = start.AddDays(30).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+			SeasonsBase.Init(new SeasonsObjectBase[] { xmas }, () => GameData.Save());
+			SeasonsBase.Update();
+		}
 	}
 
 	/// <summary>Runs typed commands as the start does; returns what they printed.</summary>
