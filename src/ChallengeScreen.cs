@@ -26,7 +26,7 @@ public class ChallengeScreen : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// failyrider://challenge/&lt;replay id&gt; downloads that replay, queues it as the next ghost
+	/// The deep link challenge/&lt;replay id&gt; downloads that replay, queues it as the next ghost
 	/// and opens this screen on the menu.
 	/// </summary>
 	public static void RegisterDeeplinkHandlers() {

@@ -48,14 +48,14 @@ public class CostumeScreen : MonoBehaviour {
 	public void RefreshData() {
 		CostumeItemInfo c = CostumeInfoSet.instance.data[index];
 		bool owned = GameData.GetCostumeAvailable(index);
-		bool equipped = GameData.GetDriver() == (int)c.driver && GameData.GetCostume((int)c.driver) == index;
+		bool equipped = GameData.GetDriver() == c.driver && GameData.GetCostume(c.driver) == index;
 		nameLabel.text = c.label;
 		locked.SetActive(!owned);
 		selectBtn.interactable = owned && !equipped;
 	}
 
 	/// <summary>
-	/// failyrider://costume/&lt;costume id&gt; opens the garage on that costume.
+	/// The deep link costume/&lt;costume id&gt; opens the garage on that costume.
 	/// </summary>
 	public static void RegisterDeeplinkHandlers() {
 		DeepLinks.RegisterDeeplinkHandler("costume", (path, args) => {

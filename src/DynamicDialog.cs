@@ -25,10 +25,7 @@ public class DynamicDialog {
 	}
 
 	public void Show(string title, string body, Sprite icon, bool isMission, Action<int> onResult, params string[] buttons) {
-		Open(title, body, icon, buttons, null, i => {
-			if(onResult != null)
-				onResult(i);
-		});
+		Open(title, body, icon, buttons, null, onResult ?? (i => { }));
 	}
 
 	public void Show(DraranorMessages.Popup popup) {

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Missions from Resources/Missions.json, three per rank. A mission is complete when its stat
-/// has grown by its target since the mission was assigned; completing a rank's three ranks up.
+/// has grown by its target since the mission was assigned; completing a rank's three missions ranks up.
 /// </summary>
 public static class MissionsSystem {
 

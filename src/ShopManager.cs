@@ -12,7 +12,7 @@ public class ShopManager : MonoBehaviour {
 	public static State state;
 	public static bool returnToMain = true;
 	/// <summary>
-	/// Map location index whose items the shop offers; -1 for none.
+	/// Map location index the shop was opened from; -1 for none.
 	/// </summary>
 	public static int selectedTheme = -1;
 
@@ -23,8 +23,13 @@ public class ShopManager : MonoBehaviour {
 		vehicleShop = transform.Find("VehicleShop").gameObject;
 		costumeShop = transform.Find("CostumeShop").gameObject;
 		transform.Find("Back").GetComponent<Button>().onClick.AddListener(() => {
+			bool toMap = !returnToMain && GameManager.instance != null;
+			int location = selectedTheme;
 			CleanUp();
-			if (GameManager.instance != null) {
+			if (toMap) {
+				HUDManager.instance.GoToScreen(HUDManager.Screen.MainMenu);
+				GameManager.instance.worldMap.OpenMap(location);
+			} else if (GameManager.instance != null) {
 				GameManager.instance.Restart(true);
 			} else {
 				SceneManager.LoadScene(2);

@@ -55,7 +55,7 @@ public class VehicleScreen : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// failyrider://vehicle/&lt;vehicle id&gt; opens the garage on that vehicle.
+	/// The deep link vehicle/&lt;vehicle id&gt; opens the garage on that vehicle.
 	/// </summary>
 	public static void RegisterDeeplinkHandlers() {
 		DeepLinks.RegisterDeeplinkHandler("vehicle", (path, args) => {

@@ -65,14 +65,7 @@ public static class MenuBuilder
 			Button(powerups, "List/" + ability, "0");
 		Button(powerups, "Back", "Back");
 
-		Transform shop = Add<ShopManager>(hud, "ShopPanel").transform;
-		Add<VehicleShopUI>(shop, "VehicleShop");
-		Add<CostumeShopUI>(shop, "CostumeShop");
-		foreach (string page in new[] { "VehicleShop", "CostumeShop" }) {
-			Label(shop, page + "/Name");
-			Button(shop, page + "/Buy", "Buy");
-		}
-		Button(shop, "Back", "Back");
+		ShopScene.Shop(hud, "ShopPanel");
 	}
 
 	/// <summary>The replay challenge panel (inactive until a challenge link arrives).</summary>

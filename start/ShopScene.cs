@@ -6,19 +6,18 @@ public static class ShopScene
 {
 	public static void Build() {
 		Add<Camera>(null, "Main Camera").tag = "MainCamera";
-		Shop(null);
+		Shop(null, "ShopManager");
 	}
 
 	/// <summary>ShopManager with its two pages (built inactive; its OnEnable shows one) and Back.</summary>
-	public static ShopManager Shop(Transform parent) {
-		GameObject root = Node(parent, "ShopManager", true);
-		Add<VehicleShopUI>(Inactive(Node(root.transform, "VehicleShop")));
-		Add<CostumeShopUI>(Inactive(Node(root.transform, "CostumeShop")));
+	public static void Shop(Transform parent, string name) {
+		Transform root = Add<ShopManager>(parent, name, true).transform;
+		Add<VehicleShopUI>(Inactive(Node(root, "VehicleShop")));
+		Add<CostumeShopUI>(Inactive(Node(root, "CostumeShop")));
 		foreach (string page in new[] { "VehicleShop", "CostumeShop" }) {
-			Label(root.transform, page + "/Name");
-			Button(root.transform, page + "/Buy", "Buy");
+			Label(root, page + "/Name");
+			Button(root, page + "/Buy", "Buy");
 		}
-		Button(root.transform, "Back", "Back");
-		return Add<ShopManager>(root);
+		Button(root, "Back", "Back");
 	}
 }

@@ -11,7 +11,6 @@ public static class StoreManager {
 	public class Product {
 		public string price;
 		public long priceAmountMicros;
-		public string currency;
 	}
 
 	public static event Action<string, SKPaymentTransactionState> TransactionUpdateEvent;
@@ -47,7 +46,7 @@ public static class StoreManager {
 		foreach (string id in productIds) {
 			if (id != null && Known.micros.TryGetValue(id, out long micros)) {
 				CultureInfo culture = CultureInfo.GetCultureInfo(Known.locale ?? "en-US");
-				found[id] = new Product { price = (micros / 1000000m).ToString("C", culture), priceAmountMicros = micros, currency = new RegionInfo(culture.Name).ISOCurrencySymbol };
+				found[id] = new Product { price = (micros / 1000000m).ToString("C", culture), priceAmountMicros = micros };
 			}
 		}
 		Console.Error.WriteLine("[StoreManager] GetStoreProducts " + string.Join(",", productIds) + ": " + found.Count + " known");

@@ -5,8 +5,8 @@ using System.Security.Cryptography;
 using System.Text;
 
 namespace UnityEngine {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum RuntimePlatform { Android = 11 }
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, LandscapeLeft = 3, AutoRotation = 5 }
 
 	public static class Application {
 		static string s_DataPath;
@@ -24,26 +24,17 @@ namespace UnityEngine {
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => true;
 		public static int targetFrameRate { get; set; } = -1;
 		public static void OpenURL(string url) {
 			EngineHost.openUrlLog.Add(url);
 			Console.Error.WriteLine("[Application] OpenURL " + url);
-		}
-		/// <summary>Sends OnApplicationQuit, saves PlayerPrefs and sets EngineHost.quitRequested.</summary>
-		public static void Quit() {
-			if (EngineHost.quitRequested) return;
-			EngineHost.quitRequested = true;
-			EngineHost.Quit();
 		}
 	}
 
 	public static class Screen {
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
-		public static bool fullScreen { get; private set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 		internal static void Reset() => SetResolution(1080, 1920, true);
 	}
 

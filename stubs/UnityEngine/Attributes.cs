@@ -15,9 +15,8 @@ namespace UnityEngine {
 	public sealed class RequireComponent : Attribute {
 		internal readonly Type[] types;
 		public RequireComponent(Type t) { types = new[] { t }; }
-		public RequireComponent(Type t, Type t2) { types = new[] { t, t2 }; }
 	}
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } }
 }

@@ -45,18 +45,15 @@ namespace UnityEngine {
 
 	public class AsyncOperation : YieldInstruction {
 		internal bool m_Done;
-		internal float m_Progress;
 		internal Action m_Complete;
 		internal int m_StartFrame = Time.frameCount;
 		public bool isDone => m_Done;
-		public float progress => m_Done ? 1f : m_Progress;
 		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed;
 		internal AsyncOperation(Action complete = null) { m_Complete = complete; Engine.asyncOps.Add(this); }
-		/// <summary>Called once per frame; finishes one frame after the start (scene ops wait for allowSceneActivation at 0.9).</summary>
+		/// <summary>Called once per frame; finishes one frame after the start (scene ops wait for allowSceneActivation).</summary>
 		internal bool Tick() {
 			if (Time.frameCount <= m_StartFrame) return false;
-			m_Progress = 0.9f;
 			if (!allowSceneActivation) return false;
 			m_Complete?.Invoke();
 			m_Done = true;
@@ -72,7 +69,6 @@ namespace UnityEngine {
 
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
 		internal bool m_Done;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;
@@ -81,7 +77,7 @@ namespace UnityEngine {
 		List<Coroutine> m_Waiters;
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
-			var c = new Coroutine { m_Owner = owner, m_Root = routine };
+			var c = new Coroutine { m_Owner = owner };
 			c.m_Stack.Push(routine);
 			Engine.coroutines.Add(c);
 			c.Resume();

@@ -12,7 +12,7 @@ namespace UnityEngine {
 		internal static readonly List<Component> enabled = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<AsyncOperation> asyncOps = new List<AsyncOperation>();
-		internal static readonly List<(MonoBehaviour target, string method, float time, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+		internal static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
 		static readonly Dictionary<(Type, string), (MethodInfo m, Type p)> methods = new Dictionary<(Type, string), (MethodInfo m, Type p)>();
 
@@ -84,9 +84,9 @@ namespace UnityEngine {
 		internal static void StopCoroutines(MonoBehaviour mb, Predicate<Coroutine> match) {
 			foreach (var c in coroutines.ToArray()) if (c.m_Owner == mb && match(c)) c.Stop();
 		}
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat) => invokes.Add((mb, method, Time.time + time, repeat));
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time) => invokes.Add((mb, method, Time.time + time));
 
-		internal static void QueueDestroy(Object obj, float t) => destroyQueue.Add((obj, Time.time + t));
+		internal static void QueueDestroy(Object obj) => destroyQueue.Add((obj, Time.time));
 		internal static void DestroyNow(Object obj) {
 			if (obj.m_Destroyed) return;
 			if (obj is GameObject go) {
@@ -161,7 +161,6 @@ namespace UnityEngine {
 				UpdatePass("Update");
 				foreach (var i in invokes.ToArray()) {
 					if (i.time > Time.time || !invokes.Remove(i)) continue;
-					if (i.repeat >= 0f && !i.target.m_Destroyed) invokes.Add((i.target, i.method, i.time + Math.Max(i.repeat, 0.001f), i.repeat));
 					if (!i.target.m_Destroyed) Call(i.target, i.method);
 				}
 				foreach (var op in asyncOps.ToArray()) if (op.Tick()) asyncOps.Remove(op);

@@ -8,8 +8,6 @@ namespace UnityEngine {
 		const float FrameTime = 1f / 60f;
 		/// <summary>URLs passed to Application.OpenURL, in order.</summary>
 		public static readonly List<string> openUrlLog = new List<string>();
-		/// <summary>True after Application.Quit was called by the game.</summary>
-		public static bool quitRequested { get; internal set; }
 
 		public static int frameCount => Time.frameCount;
 		public static void Step() => Engine.Step(FrameTime);
@@ -28,14 +26,12 @@ namespace UnityEngine {
 			SceneManager.Reset();
 			Screen.Reset();
 			openUrlLog.Clear();
-			quitRequested = false;
 		}
 
 		public static void SetTouch(Vector2 pixelPos) => Input.SetTouch(pixelPos);
 		public static void ReleaseTouch() => Input.ReleaseTouch();
 		public static void SetSecondTouch(Vector2? pixelPos) => Input.SetSecondTouch(pixelPos);
 		public static void PressButton(string name) => Input.PressButton(name);
-		public static void PressKey(KeyCode key) => Input.PressKey(key);
 		public static void SetAxis(string name, float value) => Input.SetAxis(name, value);
 
 		/// <summary>Sends OnCollisionEnter to target (and its rigidbody's object) about other, and back to other's side.</summary>

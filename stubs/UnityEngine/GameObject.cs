@@ -59,7 +59,6 @@ namespace UnityEngine {
 		static bool Is<T>(Component c) => c is T && !c.m_Destroyed;
 		public T GetComponent<T>() { foreach (var c in m_Components) if (Is<T>(c)) return (T)(object)c; return default; }
 		public Component GetComponent(Type type) { foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c; return null; }
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { var r = new List<T>(); foreach (var c in m_Components) if (Is<T>(c)) r.Add((T)(object)c); return r.ToArray(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive = false) { var r = new List<T>(); Collect(this, includeInactive, r, true); return r.Count > 0 ? r[0] : default; }
@@ -72,7 +71,6 @@ namespace UnityEngine {
 			return false;
 		}
 		public T GetComponentInParent<T>(bool includeInactive = false) { var a = GetComponentsInParent<T>(includeInactive, true); return a.Length > 0 ? a[0] : default; }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => GetComponentsInParent<T>(includeInactive, false);
 		T[] GetComponentsInParent<T>(bool includeInactive, bool first) {
 			var r = new List<T>();
 			for (var t = m_Transform; t != null; t = t.m_Parent) {
@@ -82,15 +80,7 @@ namespace UnityEngine {
 			return r.ToArray();
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Send(new[] { this }, methodName, value);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			var l = new List<GameObject>();
-			void Add(GameObject g) { if (!g.activeInHierarchy) return; l.Add(g); foreach (var ch in g.m_Transform.m_Children) Add(ch.m_GameObject); }
-			Add(this);
-			Send(l, methodName, parameter);
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
+		public void SendMessage(string methodName, object value = null) => Send(new[] { this }, methodName, value);
 		/// <summary>Calls the method on every script of the active objects; a missing receiver is not reported.</summary>
 		static void Send(IEnumerable<GameObject> gos, string method, object arg) {
 			foreach (var g in gos)

@@ -1,16 +1,11 @@
-// Stand-in for the Unity engine: Input (touch, mouse simulated from touch 0, keys, virtual buttons, axes)
+// Stand-in for the Unity engine: Input (touch, mouse simulated from touch 0, virtual buttons, axes)
 using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
 
 	public struct Touch {
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -22,7 +17,6 @@ namespace UnityEngine {
 		static Vector2 s_Pos1;
 		static Touch[] s_Touches = new Touch[0];
 		static HashSet<string> s_PendingButtons = new HashSet<string>(), s_Buttons = new HashSet<string>();
-		static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>(), s_Keys = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		public static int touchCount => s_Touches.Length;
@@ -34,21 +28,16 @@ namespace UnityEngine {
 		public static bool GetMouseButtonUp(int button) => button == 0 && !s_Down && s_WasDown;
 		public static Vector3 acceleration => new Vector3(0f, 0f, -1f);
 		public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-		public static bool GetButton(string buttonName) => s_Buttons.Contains(buttonName);
 		public static bool GetButtonDown(string buttonName) => s_Buttons.Contains(buttonName);
-		public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key);
 
 		internal static void SetTouch(Vector2 p) { s_HostDown = true; s_Touched = true; s_HostPos = p; }
 		internal static void ReleaseTouch() { s_HostDown = false; s_HostPos1 = null; }
 		/// <summary>Finger 1 down or moved at p (null lifts it); it counts only while finger 0 is down.</summary>
 		internal static void SetSecondTouch(Vector2? p) { s_HostPos1 = p; }
 		internal static void PressButton(string name) => s_PendingButtons.Add(name);
-		internal static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
 		internal static void SetAxis(string name, float v) { s_Axes[name] = v; }
 
-		/// <summary>Turns the host's input since the last frame into this frame's touches, mouse and key states.</summary>
+		/// <summary>Turns the host's input since the last frame into this frame's touches, mouse and button states.</summary>
 		internal static void BeginFrame() {
 			s_WasDown = s_Down;
 			s_Down = s_HostDown || s_Touched && !s_WasDown;
@@ -57,23 +46,22 @@ namespace UnityEngine {
 			if (s_Down) s_Pos = s_HostPos;
 			if (s_Down || s_WasDown) {
 				var ph = !s_Down ? TouchPhase.Ended : !s_WasDown ? TouchPhase.Began : s_Pos != prev ? TouchPhase.Moved : TouchPhase.Stationary;
-				s_Touches = new[] { new Touch { position = s_Pos, deltaPosition = ph == TouchPhase.Began ? Vector2.zero : s_Pos - prev, deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = ph } };
+				s_Touches = new[] { new Touch { position = s_Pos, phase = ph } };
 			} else s_Touches = new Touch[0];
 			bool was1 = s_Down1;
 			s_Down1 = s_HostPos1.HasValue && s_Touches.Length > 0;
 			if (s_Down1 || was1 && s_Touches.Length > 0) {
 				var ph1 = !s_Down1 ? TouchPhase.Ended : !was1 ? TouchPhase.Began : s_HostPos1.Value != s_Pos1 ? TouchPhase.Moved : TouchPhase.Stationary;
 				if (s_Down1) s_Pos1 = s_HostPos1.Value;
-				s_Touches = new[] { s_Touches[0], new Touch { fingerId = 1, position = s_Pos1, deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = ph1 } };
+				s_Touches = new[] { s_Touches[0], new Touch { position = s_Pos1, phase = ph1 } };
 			}
 			(s_Buttons, s_PendingButtons) = (s_PendingButtons, s_Buttons); s_PendingButtons.Clear();
-			(s_Keys, s_PendingKeys) = (s_PendingKeys, s_Keys); s_PendingKeys.Clear();
 		}
 		internal static void Reset() {
 			s_HostDown = s_Touched = s_WasDown = s_Down = false;
 			s_HostPos = s_Pos = Vector2.zero; s_Touches = new Touch[0];
 			s_HostPos1 = null; s_Down1 = false;
-			s_PendingButtons.Clear(); s_Buttons.Clear(); s_PendingKeys.Clear(); s_Keys.Clear(); s_Axes.Clear();
+			s_PendingButtons.Clear(); s_Buttons.Clear(); s_Axes.Clear();
 		}
 	}
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 
@@ -17,11 +16,6 @@ namespace UnityEngine {
 			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
 			using var doc = JsonDocument.Parse(json, s_Opts);
 			return Read(doc.RootElement, type, null);
-		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
-			if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-			using var doc = JsonDocument.Parse(json, s_Opts);
-			Fill(doc.RootElement, objectToOverwrite);
 		}
 
 		/// <summary>A ScriptableObject from JSON text ("m_Script" may name a subclass of type); null if not possible.</summary>

@@ -9,14 +9,8 @@ namespace UnityEngine {
 			if (!m_GameObject.activeInHierarchy) return null;
 			return Coroutine.Start(this, routine);
 		}
-		public void StopCoroutine(Coroutine routine) => routine?.Stop();
-		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.m_Root == routine);
-		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
-		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
-		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName);
+		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 	}
 
 	public class ScriptableObject : Object {

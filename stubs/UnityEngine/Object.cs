@@ -13,7 +13,6 @@ namespace UnityEngine {
 		internal virtual string GetName() => m_Name;
 		internal virtual void SetName(string value) { m_Name = value ?? ""; }
 		internal Object CloneObject() { var o = (Object)MemberwiseClone(); o.m_InstanceID = ++s_NextId; return o; }
-		public int GetInstanceID() => m_InstanceID;
 		public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().FullName})";
 		public override int GetHashCode() => m_InstanceID;
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
@@ -28,22 +27,20 @@ namespace UnityEngine {
 
 		public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
 		public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
-		/// <summary>Destroys at the end of the frame (or after t scaled seconds).</summary>
-		public static void Destroy(Object obj, float t = 0f) {
+		/// <summary>Destroys at the end of the frame.</summary>
+		public static void Destroy(Object obj) {
 			if (IsNull(obj)) return;
 			if (obj is Transform) throw new InvalidOperationException("Destroying the transform component is not permitted.");
-			Engine.QueueDestroy(obj, t);
+			Engine.QueueDestroy(obj);
 		}
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) {
+		public static void DestroyImmediate(Object obj) {
 			if (IsNull(obj)) return;
 			if (obj is Transform) throw new InvalidOperationException("Destroying the transform component is not permitted.");
 			Engine.DestroyNow(obj);

@@ -7,7 +7,6 @@ namespace UnityEngine {
 	public static class PlayerPrefs {
 		class Data {
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 		static Data s_Data;
@@ -23,15 +22,12 @@ namespace UnityEngine {
 		internal static void Reload() { s_Data = null; }
 
 		public static int GetInt(string key, int defaultValue = 0) => D.ints.TryGetValue(key, out var v) ? v : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => D.floats.TryGetValue(key, out var v) ? v : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => D.strings.TryGetValue(key, out var v) ? v : defaultValue;
 		public static void SetInt(string key, int value) { Remove(key); D.ints[key] = value; }
-		public static void SetFloat(string key, float value) { Remove(key); D.floats[key] = value; }
 		public static void SetString(string key, string value) { Remove(key); D.strings[key] = value ?? ""; }
-		public static bool HasKey(string key) => D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key);
+		public static bool HasKey(string key) => D.ints.ContainsKey(key) || D.strings.ContainsKey(key);
 		public static void DeleteKey(string key) => Remove(key);
-		public static void DeleteAll() { s_Data = new Data(); }
-		static void Remove(string key) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); }
+		static void Remove(string key) { D.ints.Remove(key); D.strings.Remove(key); }
 		public static void Save() {
 			if (s_Data == null) return;
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(s_Data, new JsonSerializerOptions { WriteIndented = true }));

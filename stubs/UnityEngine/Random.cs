@@ -5,7 +5,6 @@ namespace UnityEngine {
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 		/// <summary>Float in [0, 1] inclusive, as Unity.</summary>
 		public static float value => (float)(rng.Next(0, 16777217) / 16777216.0);
-		public static float Range(float min, float max) => min + (max - min) * value;
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 	}
 }

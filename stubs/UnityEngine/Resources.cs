@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.Json;
 
 namespace UnityEngine {
 	public static class Resources {
@@ -22,7 +21,6 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path, Type systemTypeInstance) {
 			var type = systemTypeInstance ?? typeof(Object);

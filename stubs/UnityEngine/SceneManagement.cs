@@ -4,12 +4,11 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement {
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum LoadSceneMode { Single = 0 }
 
 	public struct Scene {
 		internal int m_Index;
 		public int buildIndex => m_Index;
-		public string name => SceneManager.s_Scenes.TryGetValue(m_Index, out var s) ? s.name : null;
 	}
 
 	public static class SceneManager {

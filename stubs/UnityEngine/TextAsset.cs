@@ -5,7 +5,6 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		byte[] m_Bytes = new byte[0];
 		public TextAsset() { }
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 		public string text => Encoding.UTF8.GetString(m_Bytes);
 		public byte[] bytes => m_Bytes;

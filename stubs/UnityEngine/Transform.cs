@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum Space { World = 0, Self = 1 }
 
 	public class Transform : Component, IEnumerable {
 		internal Vector3 m_LocalPosition;
@@ -33,7 +32,6 @@ namespace UnityEngine {
 		public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		public Vector3 TransformPoint(Vector3 p) {
 			p = LP + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
 			return m_Parent == null ? p : m_Parent.TransformPoint(p);
@@ -45,15 +43,10 @@ namespace UnityEngine {
 		}
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.World ? t : TransformDirection(t);
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = m_LocalRotation * q; else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
+		public void Translate(Vector3 t) => position += TransformDirection(t);
+		public void Rotate(Vector3 eulers) => localRotation = m_LocalRotation * Quaternion.Euler(eulers);
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			var d = worldPosition - position;
@@ -97,7 +90,6 @@ namespace UnityEngine {
 			if (m_Parent == null) { var r = Engine.roots; if (r.Remove(m_GameObject)) r.Insert(System.Math.Clamp(index, 0, r.Count), m_GameObject); return; }
 			var l = m_Parent.m_Children; l.Remove(this); l.Insert(System.Math.Clamp(index, 0, l.Count), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 	}
 

@@ -80,13 +80,14 @@ public class MapTests
 		string data = Save(1200, 1200);
 		string[] location = OpenMap.Concat(new[] { "tap " + Content + "Location1/Icon", "wait 3" }).ToArray();
 		string[] shots = Shots(Run(data, location.Concat(new[] { "screen", "tap WorldMap/Canvas/Menu/Panel/Tabs/Costumes", "wait 1", "screen",
-			"tap WorldMap/Canvas/Menu/Panel/Items/Item(Clone)", "wait 2", "screen" }).ToArray()));
+			"tap WorldMap/Canvas/Menu/Panel/Items/Item(Clone)", "wait 2", "screen", "tap HUD/ShopPanel/Back", "wait 2", "screen" }).ToArray()));
 		Assert.Contains("Menu/Panel/Name/Value: Location 2", shots[0]);
 		Assert.Equal(7, Count(shots[0], "Items/Item(Clone) [button]"));
 		Assert.Equal(10, Count(shots[1], "Items/Item(Clone) [button]"));
 		Assert.Contains("Menu/Panel/Options/Play [button]", shots[1]);
 		Assert.StartsWith("hud ShopPanel", shots[2]);
 		Assert.Contains("HUD/ShopPanel/CostumeShop/Name: Costume 10", shots[2]);
+		Assert.Contains("Menu/Panel/Name/Value: Location 2", shots[3]);
 
 		StartRun run = Run(data, location.Concat(new[] { "tap WorldMap/Canvas/Menu/Panel/Options/Play", "wait 8", "screen", "crash", "wait 2" }).ToArray());
 		Assert.StartsWith("hud Game", Shots(run)[0]);

@@ -2,25 +2,19 @@
 namespace UnityEngine {
 	public sealed class AudioSource : Behaviour {
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1;
 		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		[System.NonSerialized] bool playing, paused;
+		[System.NonSerialized] bool playing;
 		[System.NonSerialized] float time, oneShotLeft;
-
-		public bool isPlaying => !paused && (playing || oneShotLeft > 0);
 
 		public void Play() {
 			if (clip == null || !enabled || !gameObject.activeInHierarchy) return;
 			time = 0;
 			playing = true;
-			paused = false;
 		}
-		public void Stop() { playing = paused = false; oneShotLeft = 0; time = 0; }
-		public void Pause() { paused = playing || oneShotLeft > 0; }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1) {
+		public void Stop() { playing = false; oneShotLeft = 0; time = 0; }
+		public void PlayOneShot(AudioClip clip) {
 			if (clip != null && enabled && gameObject.activeInHierarchy) oneShotLeft = Mathf.Max(oneShotLeft, clip.length);
 		}
 
@@ -30,7 +24,7 @@ namespace UnityEngine {
 		}
 
 		protected internal override void EngineUpdate() {
-			if (paused || AudioListener.pause) return;
+			if (AudioListener.pause) return;
 			float dt = Time.unscaledDeltaTime * Mathf.Abs(pitch);
 			oneShotLeft -= dt;
 			if (!playing) return;

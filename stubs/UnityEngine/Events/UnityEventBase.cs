@@ -11,7 +11,6 @@ namespace UnityEngine.Events {
 		List<Delegate> Calls => calls.GetValue(this, e => new List<Delegate>());
 
 		protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
-		protected void Remove(Delegate d) { Calls.Remove(d); }
 		public void RemoveAllListeners() { Calls.Clear(); }
 
 		protected void Invoke(Action<Delegate> call) {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime = 2 }
 
 	public class Animator : Behaviour {
 		[Serializable]
@@ -12,7 +12,6 @@ namespace UnityEngine {
 		List<AnimEvent> m_Events = new List<AnimEvent>();
 		[NonSerialized] readonly List<KeyValuePair<AnimEvent, float>> pending = new List<KeyValuePair<AnimEvent, float>>();
 		[NonSerialized] readonly List<string> triggers = new List<string>();
-		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
 		public float speed { get; set; } = 1;
 		public AnimatorUpdateMode updateMode { get; set; }
@@ -27,14 +26,9 @@ namespace UnityEngine {
 		}
 
 		public void SetTrigger(string name) { if (Running && !triggers.Contains(name)) triggers.Add(name); }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
 
 		/// <summary>normalizedTime >= 1 skips the state's clip to its end, so its events fire at once.</summary>
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) {
+		public void Play(string stateName, int layer, float normalizedTime) {
 			if (Running) Enter(stateName, normalizedTime >= 1);
 		}
 

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: AssetBundleCreateRequest
 namespace UnityEngine {
 	public class AssetBundleCreateRequest : AsyncOperation {
-		internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; }
-		public AssetBundle assetBundle { get; }
+		internal AssetBundleCreateRequest() { }
 	}
 }

@@ -2,18 +2,12 @@
 using System;
 
 namespace UnityEngine {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour {
 		public float fieldOfView { get; set; } = 60;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5;
 		public int cullingMask { get; set; } = -1;
-		public float depth { get; set; }
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		float m_Aspect = -1;
 
@@ -45,8 +39,6 @@ namespace UnityEngine {
 			float s = orthographic || l.z == 0 ? 1 : l.z;
 			return new Vector3((l.x / (h.x * s) + 1) * 0.5f * pixelWidth, (l.y / (h.y * s) + 1) * 0.5f * pixelHeight, l.z);
 		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position) { return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z)); }
 
 		public Ray ScreenPointToRay(Vector3 position) {
 			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));

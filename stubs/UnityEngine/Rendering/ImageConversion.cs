@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: ImageConversion (reads a PNG/JPEG's size; pixels are not decoded)
 namespace UnityEngine {
 	public static class ImageConversion {
-		public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable = false) {
+		public static bool LoadImage(this Texture2D tex, byte[] data) {
 			int w = 0, h = 0;
 			if (data != null && data.Length > 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G') {
 				w = BE(data, 16) << 16 | BE(data, 18);
@@ -19,7 +19,6 @@ namespace UnityEngine {
 			bool ok = w > 0 && h > 0;
 			tex.width = ok ? w : 8;
 			tex.height = ok ? h : 8;
-			tex.format = data != null && data.Length > 0 && data[0] == 0xFF ? TextureFormat.RGB24 : TextureFormat.RGBA32;
 			return ok;
 		}
 

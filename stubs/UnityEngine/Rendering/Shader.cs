@@ -17,12 +17,6 @@ namespace UnityEngine {
 			return id;
 		}
 
-		internal static T Get<T>(Dictionary<int, object> d, int id, T def) { return d.TryGetValue(id, out object v) ? (T)v : def; }
-
 		public static void SetGlobalColor(string name, Color value) { globals[PropertyToID(name)] = value; }
-		public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
-		public static void SetGlobalVector(string name, Vector4 value) { globals[PropertyToID(name)] = value; }
-		public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
-		public static Color GetGlobalColor(string name) { return Get(globals, PropertyToID(name), Color.clear); }
 	}
 }

@@ -11,9 +11,9 @@ namespace UnityEngine {
 		public static void SetForTest(string key, object value) { if (value == null) values.Remove(key); else values[key] = value; }
 		static T Get<T>(string key, T defaultValue) { return values.TryGetValue(key, out object v) ? (T)v : defaultValue; }
 
-		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0) { return Get(key, defaultValue); }
-		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static bool GetBool(string key, bool defaultValue = false) { return Get(key, defaultValue); }
+		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
+		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
+		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
+		public static bool GetBool(string key, bool defaultValue) { return Get(key, defaultValue); }
 	}
 }

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine.UI {
 	[Serializable]
 	public struct Navigation {
-		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+		public enum Mode { Automatic = 3, Explicit = 4 }
 
 		Mode m_Mode;
 		Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;

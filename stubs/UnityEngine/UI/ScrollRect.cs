@@ -11,8 +11,6 @@ namespace UnityEngine.UI {
 
 		public float horizontalNormalizedPosition { get => Get(0); set => Set(0, value); }
 		public float verticalNormalizedPosition { get => Get(1); set => Set(1, value); }
-		public Vector2 normalizedPosition { get => new Vector2(Get(0), Get(1)); set { Set(0, value.x); Set(1, value.y); } }
-		public void StopMovement() { velocity = Vector2.zero; }
 
 		// Viewport rect and content min/size in viewport space, as Unity's view and content bounds.
 		void Bounds(int axis, out float viewMin, out float contentMin, out float hidden) {

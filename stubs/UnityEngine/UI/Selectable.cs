@@ -20,9 +20,5 @@ namespace UnityEngine.UI {
 				}
 			return true;
 		}
-
-		public virtual void Select() {
-			if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-		}
 	}
 }
