@@ -61,14 +61,10 @@ public class ThemeMapDatabase : ScriptableObject {
 
 	static ThemeMapDatabase loaded;
 
-	/// <summary>Each location's theme is the ThemeInfoSet entry of the same name, so the two compare equal.</summary>
 	public static ThemeMapDatabase instance {
 		get {
-			if (!loaded) {
+			if (!loaded)
 				loaded = Resources.Load<ThemeMapDatabase>("ThemeMapDatabase");
-				foreach (MapLocation l in loaded.content)
-					l.theme = Array.Find(ThemeInfoSet.instance.data, t => t.name == l.theme.name) as BrakesThemeInfo ?? l.theme;
-			}
 			return loaded;
 		}
 	}

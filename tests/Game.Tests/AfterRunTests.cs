@@ -28,7 +28,6 @@ public class AfterRunTests
 	/// <summary>In-process: a fresh save with the trial offer declined, setup (by default the present
 	/// collected), then its first run crashed; the service stand-ins' lines.</summary>
 	static string Over(Action setup = null) {
-		typeof(StartScreen).GetField("showSplash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		typeof(VehicleTrialScreen).GetField("declined", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		StartScreen.quickRestart = StartScreen.bShowPackOnOpen = GameManager.reviving = BrakesReplayManager.bReplayNext = BrakesReplayManager.bChallengeNext = false;
 		AdMediation.SetRewardedVideoAvailable(false);

@@ -32,7 +32,6 @@ public class RunTests
 
 	/// <summary>A fresh save in-process, with the game's static run and ad state as at a launch.</summary>
 	static void Boot() {
-		typeof(StartScreen).GetField("showSplash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		Field("delayInterstitial").SetValue(null, false);
 		GameManager.reviving = GameManager.muted = StartScreen.quickRestart = false;
 		InterstitialAd.CleanUp();
