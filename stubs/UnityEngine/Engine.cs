@@ -181,7 +181,6 @@ namespace UnityEngine {
 			suspend = assetScope = 0;
 			Time.Reset();
 			Input.Reset();
-			Random.InitState(0);
 		}
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
