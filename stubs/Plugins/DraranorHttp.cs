@@ -2,7 +2,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,7 +16,7 @@ public class DraranorHttp {
 	public Action<DraranorHttp> onResponse;
 	/// <summary>Null on success.</summary>
 	public string errorMessage;
-	/// <summary>Null for non-text replies.</summary>
+	/// <summary>The body decoded as UTF-8.</summary>
 	public string text;
 	public byte[] bytes;
 	public WebExceptionStatus webException = WebExceptionStatus.Success;
@@ -70,12 +69,8 @@ public class DraranorHttp {
 				}
 				using (HttpResponseMessage res = await client.SendAsync(req, cancel.Token)) {
 					bytes = await res.Content.ReadAsByteArrayAsync(cancel.Token);
-					MediaTypeHeaderValue type = res.Content.Headers.ContentType;
-					response = new Response { ContentType = type?.ToString() };
-					string media = type?.MediaType;
-					if (media != null && (media.StartsWith("text/") || media.EndsWith("json") || media.EndsWith("xml") || type.CharSet != null)) {
-						text = Encoding.UTF8.GetString(bytes);
-					}
+					response = new Response { ContentType = res.Content.Headers.ContentType?.ToString() };
+					text = Encoding.UTF8.GetString(bytes);
 					if (!res.IsSuccessStatusCode) {
 						errorMessage = (int)res.StatusCode + " " + res.ReasonPhrase;
 						webException = WebExceptionStatus.ProtocolError;

@@ -258,7 +258,7 @@ public class ServiceTests
 		return lines.ToString();
 	}
 
-	/// <summary>HTTP on 127.0.0.1 (a free port): answers the paths it holds, never the others; logs each path asked.</summary>
+	/// <summary>HTTP on 127.0.0.1 (a free port): answers the paths it holds (as application/octet-stream), never the others; logs each path asked.</summary>
 	sealed class LocalServer : IDisposable
 	{
 		public readonly Dictionary<string, string> files = new Dictionary<string, string>();
@@ -279,7 +279,7 @@ public class ServiceTests
 					string path = c.Request.Url.AbsolutePath.Substring(1);
 					asked.Enqueue(path);
 					if (files.TryGetValue(path, out string text)) {
-						c.Response.ContentType = "text/plain";
+						c.Response.ContentType = "application/octet-stream";
 						c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(text));
 						c.Response.Close();
 					}
