@@ -46,7 +46,9 @@ public static class Prefabs
 			Add<Animator>(go).AddEvent("Retract", 0.3f, "DisableObject");
 		});
 		LMGPrefab = Asset("LMG", go => {
-			Add<LightMachineGuns>(go).gunPrefab = gunPrefab;
+			LightMachineGuns lmg = Add<LightMachineGuns>(go);
+			lmg.gunPrefab = gunPrefab;
+			lmg.bulletTravelMask = LayerMask.GetMask("Default");
 			Add<ObjectPool>(go).prefab = casing;
 			Inactive(Node(go.transform, "LMG_Base"));
 		});
@@ -80,6 +82,7 @@ public static class Prefabs
 		for (int i = 0; i < obstacles; i++) {
 			BoxCollider c = Add<BoxCollider>(go.transform, "Obstacles/Obstacle" + i);
 			c.transform.localPosition = new Vector3(0f, 0.5f, length * (i + 1) / (obstacles + 1));
+			c.size = new Vector3(2f, 1f, 1f);
 		}
 	}
 
@@ -97,6 +100,7 @@ public static class Prefabs
 		go.layer = LayerMask.NameToLayer("Vehicle");
 		Vehicle v = Add<Vehicle>(go);
 		v.rBody = Add<Rigidbody>(go);
+		v.rBody.mass = 1500f;
 		// Stands in for the ground under the wheels (no collisions here): the parked car's bumps can't sink it.
 		v.rBody.constraints = RigidbodyConstraints.FreezePositionY;
 		Add<BoxCollider>(go);

@@ -12,23 +12,33 @@ namespace UnityEngine {
 	public static class Physics {
 		static readonly bool[,] s_Ignore = new bool[32, 32];
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { s_Ignore[layer1, layer2] = s_Ignore[layer2, layer1] = ignore; }
-		// Queries find nothing: there is no physics world.
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+		/// <summary>Casts against the active, enabled box colliders on the mask's layers; hitInfo is the nearest hit.</summary>
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) {
+			hitInfo = default;
+			Ray ray = new Ray(origin, direction);
+			foreach (BoxCollider c in Object.FindObjectsOfType<BoxCollider>())
+				if (c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && Hits(c, ray, maxDistance, out float distance, out Vector3 normal)
+					&& (hitInfo.collider == null || distance < hitInfo.distance))
+					hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, normal = normal, collider = c, distance = distance };
+			return hitInfo.collider != null;
+		}
 		/// <summary>A ray (as from Camera.ScreenPointToRay) hits the active, enabled box colliders on the mask's layers.</summary>
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask) =>
-			Array.Exists(Object.FindObjectsOfType<BoxCollider>(), c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && Hits(c, ray, maxDistance));
+		public static bool Raycast(Ray ray, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask);
 
-		static bool Hits(BoxCollider c, Ray ray, float maxDistance) {
+		static bool Hits(BoxCollider c, Ray ray, float maxDistance, out float near, out Vector3 normal) {
 			Transform t = c.transform;
 			Vector3 o = t.InverseTransformPoint(ray.origin) - c.center, d = t.InverseTransformPoint(ray.origin + ray.direction) - c.center - o;
-			float near = 0f, far = maxDistance;
+			near = 0f;
+			normal = Vector3.zero;
+			float far = maxDistance;
 			for (int i = 0; i < 3; i++) {
 				float h = c.size[i] * 0.5f;
 				if (d[i] == 0f) { if (Mathf.Abs(o[i]) > h) return false; continue; }
 				float a = (-h - o[i]) / d[i], b = (h - o[i]) / d[i];
-				near = Mathf.Max(near, Mathf.Min(a, b));
+				if (Mathf.Min(a, b) > near) { near = Mathf.Min(a, b); normal = Vector3.zero; normal[i] = -Mathf.Sign(d[i]); }
 				far = Mathf.Min(far, Mathf.Max(a, b));
 			}
+			normal = t.TransformDirection(normal).normalized;
 			return near <= far;
 		}
 	}
@@ -36,6 +46,7 @@ namespace UnityEngine {
 	public struct RaycastHit {
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
+		public Collider collider { get; set; }
 		public float distance { get; set; }
 	}
 

@@ -27,6 +27,8 @@ public class ComponentTests
 
 	[Fact]
 	public void MachineGunsFireInTurnWhileThePickupIsOnAndStopAtItsEndOrOffACliff() {
+		// A road with an obstacle in the car's lane within the guns' range.
+		UnityEngine.Random.InitState(1);
 		Vehicle car = Run(Vehicle.Ability.LMG, 1);
 		MachineGun[] guns = car.GetComponentsInChildren<MachineGun>(true);
 		GameObject gunBase = car.GetComponentInChildren<LightMachineGuns>().baseObject;
@@ -42,6 +44,10 @@ public class ComponentTests
 		}
 		Assert.True(gunBase.activeSelf);
 		Assert.StartsWith("0101", order);
+		// The shots hit the road's obstacle: a spark plays on its near face, facing the car.
+		Assert.Contains(GameObject.Find("FX_Pool").GetComponentsInChildren<ParticleSystem>(), p => p.isPlaying && p.transform.forward == Vector3.back
+			&& Array.Exists(UnityEngine.Object.FindObjectsOfType<BoxCollider>(), c => c.GetComponentInParent<WorldSection>() != null
+				&& Mathf.Abs(c.transform.InverseTransformPoint(p.transform.position).z + 0.5f) < 0.01f));
 		EngineHost.Run(1f);
 		Assert.False(gunBase.activeSelf);
 		car.abilityManager.SetAdDuration(Vehicle.Ability.LMG, 30);
@@ -58,7 +64,7 @@ public class ComponentTests
 		Vehicle car = Run();
 		FlipCarTrigger flip = Make(typeof(BoxCollider), typeof(FlipCarTrigger)).GetComponent<FlipCarTrigger>();
 		flip.transform.position = car.transform.position;
-		flip.torqueDirection = new Vector3(0f, 0f, 50f);
+		flip.torqueDirection = new Vector3(0f, 0f, 75000f);
 		flip.deactivateDistance = 5f;
 		EngineHost.ReportTrigger(flip.GetComponent<Collider>(), car.GetComponent<Collider>());
 		EngineHost.Run(0.1f);
@@ -116,17 +122,17 @@ public class ComponentTests
 		LoopStickingVolume a = loop(), b = loop();
 		Collider col = car.GetComponent<Collider>();
 		EngineHost.ReportTrigger(a.GetComponent<Collider>(), col);
-		float y = car.rBody.velocity.y;
+		float y = car.rBody.velocity.y, push = 10000f * Time.fixedDeltaTime / car.rBody.mass;
 		a.SendMessage("OnTriggerStay", col);
 		a.SendMessage("OnTriggerStay", col);
-		Assert.Equal(y - 200f, car.rBody.velocity.y, 2);
+		Assert.Equal(y - push, car.rBody.velocity.y, 4);
 		EngineHost.ReportTrigger(b.GetComponent<Collider>(), col);
 		EngineHost.Run(0.05f);
 		y = car.rBody.velocity.y;
 		a.SendMessage("OnTriggerStay", col);
 		Assert.Equal(y, car.rBody.velocity.y);
 		b.SendMessage("OnTriggerStay", col);
-		Assert.Equal(y - 200f, car.rBody.velocity.y, 2);
+		Assert.Equal(y - push, car.rBody.velocity.y, 4);
 	}
 
 	[Fact]

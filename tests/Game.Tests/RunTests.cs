@@ -96,6 +96,8 @@ public class RunTests
 		Do(play[3]);
 		EngineHost.Run(1);
 		Assert.False(GameManager.gameStarted);
+		// The intro's bumps leave the needle at rest.
+		Assert.True(car.rBody.velocity.magnitude < 0.1f);
 		Assert.Null(CameraManager.instance);
 		Host.RunUntil(() => GameManager.gameStarted, 5);
 		Assert.Same(car, CameraManager.instance.myVehicle);
