@@ -1,5 +1,5 @@
-// The host's typed commands: taps, touches, gamepad keys, physics hits, deep links, app pause,
-// waiting and printing the screen.
+// The host's typed commands: taps, touches, gamepad keys and axes, physics hits, deep links,
+// app pause, waiting and printing the screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,6 +34,10 @@ public static class Commands
 			break;
 		case "key":
 			EngineHost.PressButton(arg);
+			break;
+		case "axis":
+			string[] axis = arg.Split(' ');
+			EngineHost.SetAxis(axis[0], Number(axis[1]));
 			break;
 		case "crash":
 			Crash(output);
@@ -75,17 +79,26 @@ public static class Commands
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>The player's vehicle hits an obstacle, as the physics would report it.</summary>
+	/// <summary>The player's vehicle hits the nearest obstacle of the road ahead, as the physics would report it.</summary>
 	static void Crash(TextWriter output) {
 		Vehicle vehicle = GameManager.instance != null ? GameManager.instance.playerVehicle : null;
 		if (vehicle == null) {
 			output.WriteLine("no vehicle to crash");
 			return;
 		}
-		GameObject obstacle = new GameObject("Obstacle", typeof(BoxCollider));
-		obstacle.transform.position = vehicle.transform.position + vehicle.transform.forward;
-		EngineHost.ReportCollision(vehicle.gameObject, obstacle.GetComponent<Collider>());
-		UnityEngine.Object.Destroy(obstacle);
+		Collider nearest = null;
+		float nearestAhead = float.MaxValue;
+		foreach (BoxCollider c in UnityEngine.Object.FindObjectsOfType<BoxCollider>()) {
+			float ahead = Vector3.Dot(c.transform.position - vehicle.transform.position, vehicle.transform.forward);
+			if (c.enabled && ahead > 0f && ahead < nearestAhead && c.GetComponentInParent<WorldSection>() != null) {
+				nearest = c;
+				nearestAhead = ahead;
+			}
+		}
+		if (nearest == null)
+			output.WriteLine("no obstacle ahead");
+		else
+			EngineHost.ReportCollision(vehicle.gameObject, nearest);
 	}
 
 	/// <summary>The active object at a path from a scene root, as Transform.Find takes it.</summary>

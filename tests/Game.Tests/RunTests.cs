@@ -78,6 +78,9 @@ public class RunTests
 		EngineHost.Run(0.5f);
 		Assert.True(road.localPosition.z < z);
 		Assert.Equal(GameManager.instance.spawnPos + Vector3.forward, car.transform.position);
+		StringWriter output = new StringWriter();
+		Commands.Run("crash", output);
+		Assert.Equal("no obstacle ahead", output.ToString().Trim());
 		ThemeInfo theme = ThemeInfo.current;
 		Assert.Equal(theme.fogColor, RenderSettings.fogColor);
 		Assert.Equal(theme.ambientLight, RenderSettings.ambientLight);
@@ -149,15 +152,16 @@ public class RunTests
 		Assert.Equal(-1f, InputManager.steeringInputValue);
 		Assert.Equal(ScreenOrientation.LandscapeLeft, GameManager.instance.orientation);
 		EngineHost.ReleaseTouch();
-		EngineHost.SetAxis("D_PAD_X", 1);
-		EngineHost.Run(0.1f);
+		Do("axis D_PAD_X 1", "wait 0.1");
 		Assert.Equal(1f, InputManager.steeringInputValue);
+		Do("axis D_PAD_X 0", "axis L_JOYSTICK_X -0.5", "wait 0.1");
+		Assert.Equal(-0.25f, InputManager.steeringInputValue);
 	}
 
 	[Fact]
 	public void ACrashShowsCrashedThenThePresentWhenOneIsDue() {
 		StartRun run = Start(StartRun.NewDataFolder(), "wait 5", "crash", "wait 1", "screen", "wait 2", "screen");
-		Assert.Contains("VehicleCrash", run.errors);
+		Assert.Contains("CustomEvent VehicleCrash {section=Section(Clone)", run.errors);
 		string[] screens = run.output.Split("scene 2");
 		Assert.Contains("hud Crashed", screens[1]);
 		Assert.True(Distance(screens[1]) > 20);
