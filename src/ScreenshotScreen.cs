@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Photo mode screen: turns the orbit camera on while open; Back leaves photo mode.
+/// Photo mode screen: turns the orbit camera on at the player's vehicle while open; Back leaves photo mode.
 /// </summary>
 public class ScreenshotScreen : MonoBehaviour {
 	public static ScreenshotScreen instance;
@@ -20,6 +20,7 @@ public class ScreenshotScreen : MonoBehaviour {
 
 	void OnEnable() {
 		shareState = false;
+		cameraController.transform.position = GameManager.instance.playerVehicle.camTarget.position;
 		cameraController.gameObject.SetActive(true);
 	}
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Stops and resumes game time; follows the game's pause.
+/// Stops and resumes game time; follows the game's pause and photo mode.
 /// </summary>
 public class TimeScaleController : MonoBehaviour {
 	public static TimeScaleController instance;
@@ -16,11 +16,20 @@ public class TimeScaleController : MonoBehaviour {
 	void OnEnable() {
 		GameManager.onPaused += Pause;
 		GameManager.onUnPaused += UnPause;
+		GameManager.onScreenShotToggled += OnScreenShotToggled;
 	}
 
 	void OnDisable() {
 		GameManager.onPaused -= Pause;
 		GameManager.onUnPaused -= UnPause;
+		GameManager.onScreenShotToggled -= OnScreenShotToggled;
+	}
+
+	void OnScreenShotToggled() {
+		if (GameManager.instance.screenshotMode)
+			Pause();
+		else
+			UnPause();
 	}
 
 	public bool isPaused() {

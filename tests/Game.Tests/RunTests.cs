@@ -233,6 +233,24 @@ public class RunTests
 	}
 
 	[Fact]
+	public void PhotoModeHoldsTheRunWithTheOrbitCameraOnTheCarEachTime() {
+		GameManager gm = InRun();
+		Transform rig = ScreenShotCameraController.camXForm.parent.parent;
+		for (int i = 0; i < 2; i++) {
+			EngineHost.Run(1);
+			Do("tap HUD/Game/Screenshot");
+			float distance = GameData.travelledDistance;
+			EngineHost.Run(1);
+			Assert.True(rig.gameObject.activeSelf);
+			Assert.Equal(gm.playerVehicle.camTarget.position, rig.position);
+			Assert.Equal(distance, GameData.travelledDistance);
+			Do("tap HUD/Screenshot/Back");
+			EngineHost.Run(0.1f);
+			Assert.True(GameData.travelledDistance > distance);
+		}
+	}
+
+	[Fact]
 	public void SceneChangesFadeResetTheRunAndLoadTheirScene() {
 		string errors = Errors(SceneChanges);
 		Assert.DoesNotContain("[Exception]", errors);
