@@ -131,8 +131,10 @@ public class BrakesReplayManager : MonoBehaviour {
 			return;
 		Vehicle player = GameManager.instance.playerVehicle;
 		if (mode == Mode.Playing) {
+			Vector3 from = player.transform.position;
 			if (!player.crashed && !Pose(player, currentReplay, frame))
 				player.Crash("Replay");
+			GameData.travelledDistance += Vector3.Distance(from, player.transform.position);
 		} else {
 			if (ghost != null)
 				Pose(ghost, ghostReplay, frame);

@@ -11,6 +11,7 @@ public class CommonScreen : MonoBehaviour {
 	public Text distanceLabel;
 	public GameObject endScreenfade;
 	Text coinLabel;
+	bool gameOverShown;
 
 	void Awake() {
 		instance = this;
@@ -23,6 +24,11 @@ public class CommonScreen : MonoBehaviour {
 	void Update() {
 		if(GameManager.gameStarted)
 			distanceLabel.text = Mathf.FloorToInt(GameData.travelledDistance) + "m";
+		// The game-over screen adds the run's coins, milestones and new-best bonus as it is shown.
+		if(GameManager.gameOver && !gameOverShown) {
+			gameOverShown = true;
+			UpdateCoinDisplay();
+		}
 	}
 
 	public void ToggleDistances(bool on) {

@@ -72,6 +72,7 @@ public class AfterRunTests
 		int best = Last(s[3]);
 		Assert.True(best > Last(s[1]));
 		Assert.Contains("Distances/Best: Best: " + best + " m", s[3]);
+		Assert.Contains("Coins/Text: 220\n", s[3]);
 		Assert.Contains("Coins/Text: 220\n", s[4]);
 		Assert.Contains("CustomEvent GameOver {type=Normal", errors);
 		Assert.Contains("CustomEvent GameOver {type=NewBestDistance", errors);
@@ -120,7 +121,10 @@ public class AfterRunTests
 		BrakesReplay recorded = BrakesReplayManager.currentReplay;
 		float total = GameData.GetTravelledDistanceTotal();
 		Do("tap " + GO + "Replay", "wait 1");
-		Assert.True(BrakesReplayManager.PlayingReplay() && GameManager.instance.playerVehicle.bGhost);
+		Vehicle car = GameManager.instance.playerVehicle;
+		Assert.True(BrakesReplayManager.PlayingReplay() && car.bGhost);
+		Host.RunUntil(() => car.crashed, 30);
+		Assert.InRange(GameData.travelledDistance, recorded.distance - 1, recorded.distance);
 		Assert.Contains("CustomEvent GameOver {type=Replay}", Do("wait 8"));
 		Assert.Equal(recorded.distance.ToString("F0"), Text(GO + "Distances/Last"));
 		Assert.Equal(total, GameData.GetTravelledDistanceTotal());
