@@ -8,8 +8,8 @@ public class DraranorScreen : MonoBehaviour {
 	HUDManager.Screen lastScreen;
 	
 	/// <summary>
-	/// Store and social links for the studio page; the click handlers that use them have empty
-	/// bodies.
+	/// Store and social links for the studio page; a game's entry is named by the initials of its
+	/// constant.
 	/// </summary>
 	const string draranorInvaders_URL     = @"https://apps.example/details?id=example.game1";
 	const string cartoonSurvivor_URL    = @"https://apps.example/details?id=example.game2";
@@ -87,13 +87,28 @@ public class DraranorScreen : MonoBehaviour {
 
 	void OpenGamePage(string game)
 	{
+		string url;
+		switch(game) {
+		case "DI": url = draranorInvaders_URL; break;
+		case "CS": url = cartoonSurvivor_URL; break;
+		case "FB": url = failyBrakes_URL; break;
+		case "FT": url = failyTumbler_URL; break;
+		case "FS": url = failySkater_URL; break;
+		default: return;
+		}
+		Analytics.DraranorScreenBanner(game);
+		Application.OpenURL(url);
 	}
 	
 	void OpenTwitter()
 	{
+		Analytics.SocialEvent("Twitter", "Open");
+		Application.OpenURL(twitterURL);
 	}
 	
 	void OpenFaceBook()
 	{
+		Analytics.SocialEvent("Facebook", "Open");
+		Application.OpenURL(facebookURL);
 	}
 }

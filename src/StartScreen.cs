@@ -286,6 +286,7 @@ public class StartScreen : MonoBehaviour
         PlayGamesWidget.EnableInteraction(enable);
 		Gamepad.bListenForDraranorSecretCode = enable;
 		landingSettingsButton.interactable = enable;
+		powerupButton.interactable = enable;
 	}
 
 	void Begin() {

@@ -35,6 +35,7 @@ public class VehicleAbilityManager : MonoBehaviour {
 			if (GameData.UsePowerup(a))
 				SetAdDuration(a, IAP_ITEM_DURATION);
 		items.Clear();
+		SpecialWindow.selectedAbility = Vehicle.Ability.None;
 		foreach (KeyValuePair<Vehicle.Ability, int> p in pending) {
 			active[p.Key] = p.Value;
 			Raise(p.Key, true);

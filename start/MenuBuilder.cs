@@ -55,7 +55,7 @@ public static class MenuBuilder
 
 		Transform more = Add<DraranorScreen>(hud, "MoreGames").transform;
 		Button(more, "Back", "Back");
-		foreach (string code in new[] { "G1", "G2", "FR" })
+		foreach (string code in new[] { "DI", "CS", "FB", "FR", "FT", "FS" })
 			Button(more, "Landscape/Scroll View/Viewport/Content/" + code, code);
 		Button(more, "Landscape/Twitter");
 		Button(more, "Landscape/Facebook");

@@ -38,6 +38,7 @@ public class MenuTests
 		StartRun run = StartRun.Run(StartRun.NewDataFolder(), "wait 5", "screen", Tap, "wait 2", "screen",
 			"tap HUD/MainMenu/Landing/SettingsButton", "wait 1", "screen", "tap HUD/Settings/Back", "wait 1",
 			"tap HUD/MainMenu/Landing/SettingsButton", "wait 1", "screen", "tap HUD/Settings/Back", "wait 1",
+			"tap HUD/MainMenu/Landing/PowerupButton", "wait 1", "screen", "tap HUD/PowerupSelectScreen/Back", "wait 1",
 			"tap HUD/MainMenu/Landing/PowerupButton", "wait 1", "screen", "quit");
 		string[] screens = run.output.Split("scene ");
 		Assert.Contains("hud MainMenu", screens[1]);
@@ -47,6 +48,7 @@ public class MenuTests
 		Assert.Contains("hud Settings", screens[3]);
 		Assert.Contains("hud Settings", screens[4]);
 		Assert.Contains("hud PowerupSelectScreen", screens[5]);
+		Assert.Contains("hud PowerupSelectScreen", screens[6]);
 		Assert.DoesNotContain("[Exception]", run.errors);
 	}
 
@@ -100,14 +102,17 @@ public class MenuTests
 	[Fact]
 	public void MoreGamesGoesBackToSettingsOrWhereItCameFrom() {
 		StartRun run = StartRun.Run(Travelled(), "wait 5", Tap, "wait 2", "tap HUD/MainMenu/Main/SettingsButton", "wait 1",
-			"tap HUD/Settings/MoreGames", "wait 1", "screen", "tap HUD/MoreGames/Back", "wait 1", "screen",
+			"tap HUD/Settings/MoreGames", "wait 1", "screen", "tap HUD/MoreGames/Landscape/Scroll View/Viewport/Content/FB",
+			"tap HUD/MoreGames/Landscape/Facebook", "tap HUD/MoreGames/Back", "wait 1", "screen",
 			"tap HUD/Settings/MoreGames", "wait 1", "key BACK", "wait 1", "screen", "quit");
 		string[] screens = run.output.Split("scene ");
 		Assert.Contains("hud MoreGames", screens[1]);
-		Assert.Contains("MoreGames/Landscape/Scroll View/Viewport/Content/G1 [button]", screens[1]);
+		Assert.Contains("MoreGames/Landscape/Scroll View/Viewport/Content/DI [button]", screens[1]);
 		Assert.DoesNotContain("Content/FR", screens[1]);
 		Assert.Contains("hud Settings", screens[2]);
 		Assert.Contains("hud Settings", screens[3]);
+		Assert.Contains("[Application] OpenURL https://apps.example/details?id=example.game3", run.errors);
+		Assert.Contains("[Application] OpenURL https://social.example/studio-page", run.errors);
 		Assert.DoesNotContain("[Exception]", run.errors);
 
 		// Opened from the menu, Back still goes to Settings but gamepad BACK returns to the menu;
@@ -126,6 +131,21 @@ public class MenuTests
 		hud.GoToScreen(HUDManager.Screen.MoreGames);
 		Run("wait 1", "key BACK", "wait 1");
 		Assert.Equal(HUDManager.Screen.Settings, hud.GetCurrentScreen());
+	}
+
+	[Fact]
+	public void AChosenPowerupClearsOnceTheRunUsesItUp() {
+		string data = StartRun.NewDataFolder();
+		File.WriteAllText(data + "/PlayerPrefs.json", "{\"strings\":{\"GameData\":\"{\\\"total\\\":500,\\\"lmg\\\":2}\"}}");
+		Host.Boot(data);
+		Run("wait 3", Tap, "wait 1", "tap HUD/MainMenu/Main/ButtonRow/Start2/Add", "wait 1", "tap HUD/PowerupSelectScreen/List/LMG",
+			"wait 1", "tap HUD/MainMenu/Main/ButtonRow/Start2/Play");
+		Host.RunUntil(() => GameManager.gameStarted, 30);
+		Assert.Equal(1, GameData.GetTotalLMGCount());
+		HUDManager.instance.GoToScreen(HUDManager.Screen.MainMenu);
+		string screen = Run("wait 1", "screen");
+		Assert.Contains("Start2/Add [button]", screen);
+		Assert.DoesNotContain("Special/LMG", screen);
 	}
 
 	[Fact]
