@@ -209,7 +209,7 @@ public class BrakesOffers {
 			return
 				GetStat("offer_armor_free") +
 				GetStat("offer_shield_free") +
-				GetStat("offer_lmgs_free") +
+				GetStat("offer_lmg_free") +
 				GetStat("offer_missiles_free") >= 2
 				&& GameData.GetTotalArmorCount()
 				+ GameData.GetTotalShieldCount()
@@ -430,7 +430,7 @@ public class BrakesOffers {
 			}
 			// Index 0 or below means the popup was closed. A positive index maps to the button at
 			// index - 1, so button labels must stay in the same order as the buttons array.
-			Analytics.PopupOfferDismissed(offer.tag, index > 0 ? offer.popup.buttons[index - 1].label : "closed", index <= 0, (int) (DateTime.UtcNow - popupCreated).TotalSeconds);
+			Analytics.PopupOfferDismissed(offer.tag, index > 0 ? offer.popup.buttons[index - 1].label : "closed", index > 0, (int) (DateTime.UtcNow - popupCreated).TotalSeconds);
 		});
 	}
 

@@ -91,6 +91,7 @@ public class PackTests
 		AdMediation.SetRewardedVideoAvailable(true);
 		shown = Do("tap HUD/GameOver/PopupOfferDialog/Panel/Buttons/Button0", "wait 1", "screen");
 		Assert.Contains("[AdMediation] ShowRewardedVideo Home_Screen: shown, reward Seconds 20", errors.ToString());
+		Assert.Contains("PopupOfferDismissed / boostwithlives.free () / accepted", errors.ToString());
 		Assert.Contains("HUD/GameOver/TransactionStatus/Text: Armor ready for the next run!", shown);
 		Assert.DoesNotContain("PopupOfferDialog", shown);
 		Assert.Equal(1, MissionsSystem.Stats["offer_armor_free"]);
