@@ -555,9 +555,9 @@ public class WorldMap : MonoBehaviour
                 {
                     for (int i = 0; i < locationMilestones[locationIndex + 1].Length; i++)
                         locationMilestones[locationIndex + 1][i].SetLocked(false);
-
-                    mapNode.SetSelected(false);
                 }
+
+                mapNode.SetSelected(false);
 
                 if (hasNextNode)
                 {
@@ -650,7 +650,7 @@ public class WorldMap : MonoBehaviour
         var mapLocation = mapLocations[index];
 
         // center on clicked element
-        scrollview.CenterOn(mapLocation.transform.localPosition);
+        scrollview.CenterOn(mapLocation.transform.position);
 
         currentLocationIndex = index;
         // Drops requests still pending from a previously opened location, so its icons are never
@@ -1040,7 +1040,7 @@ public class WorldMap : MonoBehaviour
                         GameData.SetDriver(costume.driver);
                         GameData.SetCostume(costume.driver, costume.index);
                     };
-                    analyticsTag = "costume." + costume.GetCostumeID();
+                    analyticsTag = costume.GetCostumeID();
                     break;
                 }
 
@@ -1054,7 +1054,7 @@ public class WorldMap : MonoBehaviour
                     {
                         GameData.SetVehicle(vehicle.index);
                     };
-                    analyticsTag = "vehicle." + vehicle.id;
+                    analyticsTag = vehicle.id;
                     break;
                 }
 

@@ -97,7 +97,9 @@ public class MapTests
 	[Fact]
 	public void AMilestonePopupEquipsItsReward() {
 		string data = Save(2100, 1900);
-		string shot = Shots(Run(data, OpenMap.Concat(new[] { "screen", "tap " + Popup + "Equip", "tap " + Popup + "Done", "wait 3" }).ToArray()))[0];
+		StartRun run = Run(data, OpenMap.Concat(new[] { "screen", "tap " + Popup + "Equip", "tap " + Popup + "Done", "wait 3" }).ToArray());
+		string shot = Shots(run)[0];
+		Assert.Contains("CompletedMapMilestone / costume.14 /", run.errors);
 		Assert.Contains("MilestonePopup/Panel/Photo/Name: Costume 14", shot);
 		Assert.Contains(Popup + "Equip [button]", shot);
 		Assert.Contains("\"driver\":0,", SavedGame(data));
@@ -131,6 +133,27 @@ public class MapTests
 		ShowMap(15000);
 		Assert.False(Locked("Location5"));
 		Assert.False(GameManager.instance.worldMap.transform.Find("Canvas/Area/Viewport/Content/LineEndCap").gameObject.activeSelf);
+
+		// A tapped location ends centred in the view.
+		Commands.Run("tap " + Content + "Location3/Icon", TextWriter.Null);
+		RectTransform view = (RectTransform)GameManager.instance.worldMap.transform.Find("Canvas/Area/Viewport");
+		Assert.Equal(view.TransformPoint(view.rect.center), Label("Location3").transform.parent.parent.position);
+	}
+
+	[Fact]
+	public void ReachingTheLastLocationLeavesOnlyItSelected() {
+		Host.Boot();
+		// Plate loads cut off by an earlier test's engine reset would hold the update back.
+		UIMapLocation.imagesLoading = 0;
+		ThemeInfo.SetTheme(4);
+		GameData.AddDistanceFromAds(15100);
+		GameData.SetAppliedDistanceTotal(14900);
+		GameManager.instance.worldMap.OpenMap();
+		for (int i = 0; i < 10; i++)
+			foreach (string command in new[] { "tap " + Popup + "Done", "tap WorldMap/Canvas/UnlockPopup/Panel/Close", "wait 1" })
+				Commands.Run(command, TextWriter.Null);
+		Transform content = GameManager.instance.worldMap.transform.Find("Canvas/Area/Viewport/Content");
+		Assert.Equal(new[] { "Location5" }, content.Cast<Transform>().Where(t => t.name.StartsWith("Location") && t.Find("Icon").GetComponent<TweenScale>().isPlaying).Select(t => t.name));
 	}
 
 	[Fact]
