@@ -150,6 +150,7 @@ public static class GameData {
 	public static void AddPresentCoins(int coins) { data.coins += coins; }
 	public static void AddCoinsByAd(int coins) { AddPresentCoins(coins); }
 	public static void SpendCoinsOnRevive(int coins) { data.coins = Mathf.Max(0, data.coins - coins); }
+	public static void SpendCoinsOnPrize(int coins) { data.coins -= coins; }
 
 	// Presents
 

@@ -23,7 +23,12 @@ public static class AfterRunBuilder
 		Label(coin.transform, "Text");
 		Inactive(coin.gameObject);
 
-		GameScene.GoTo(GameScene.Screen(hud, HUDManager.Screen.Prize), "Back", HUDManager.Screen.GameOver);
+		Transform prize = GameScene.Screen(hud, HUDManager.Screen.Prize);
+		Label(prize, "Title", "You won");
+		Label(prize, "Name");
+		Button(prize, "Equip", "Equip");
+		Add<PrizeScreen>(prize, null);
+		GameScene.GoTo(prize, "Back", HUDManager.Screen.GameOver);
 		GameOver(GameScene.Screen(hud, HUDManager.Screen.GameOver));
 		GameScene.Screen(hud, HUDManager.Screen.Results);
 

@@ -65,20 +65,21 @@ public class AfterRunTests
 	public void ResultsShowTheRunAndTheBestAndANewBestPaysOnce() {
 		string data = StartRun.NewDataFolder(), errors;
 		string[] s = Start(data, landing, out errors, [.. present, "screen", "tap " + GO + "BottomRowButtons/Restart", "wait 1", "tap HUD/VehicleTrial/Decline", "wait 1", "screen",
-			"tap " + GO + "BottomRowButtons/Restart", "wait 5", "crash", "wait 3", "screen", "tap " + GO + "Compass", "wait 1", "tap HUD/Missions/Back", "wait 2", "screen"]);
+			"tap " + GO + "BottomRowButtons/Restart", "wait 5", "crash", "wait 3", "screen", "tap " + GO + "Compass", "wait 1", "tap HUD/Missions/Back", "wait 2"]);
 		Assert.DoesNotContain("Distances/Best", s[1]);
 		Assert.Matches("Present/Text: Next present in (6h 0m|5h 59m)\n", s[1]);
 		Assert.Equal(Last(s[1]), Last(s[2]));
 		int best = Last(s[3]);
 		Assert.True(best > Last(s[1]));
 		Assert.Contains("Distances/Best: Best: " + best + " m", s[3]);
-		Assert.Contains("Coins/Text: 220\n", s[3]);
-		Assert.Contains("Coins/Text: 220\n", s[4]);
+		Assert.Contains("Coins/Text: 20\n", s[3]);
+		Assert.Contains(", Equipped=False}", errors);
 		Assert.Contains("CustomEvent GameOver {type=Normal", errors);
 		Assert.Contains("CustomEvent GameOver {type=NewBestDistance", errors);
 		s = Start(data, main, out errors, "screen");
 		Assert.Contains("Distances/Best: Best: " + best + " m", s[1]);
-		Assert.Contains("Coins/Text: 220\n", s[1]);
+		// The present's 200 went on the prize, which was left unequipped; the new best added 20.
+		Assert.Contains("Coins/Text: 20\n", s[1]);
 	}
 
 	[Fact]
@@ -186,6 +187,25 @@ public class AfterRunTests
 		}
 		Assert.Null(Commands.Find(GO + "MissionCompletePopup"));
 		Assert.Contains("\"rank\":1,", PlayerPrefs.GetString("GameData"));
+	}
+
+	[Fact]
+	public void ThePrizeSpends200CoinsOnAnUnownedPrizeThatCanBeEquipped() {
+		CostumeItemInfo prize = null;
+		Over(() => {
+			Array.ForEach(GameData.GetEligiblePrizeCars(), v => GameData.SetVehicleUnlocked(v.index));
+			prize = GameData.GetEligiblePrizeCostumes()[1];
+			Array.ForEach(GameData.GetEligiblePrizeCostumes(), c => { if (c != prize) GameData.SetCostumeUnlocked(c.index); });
+		});
+		Do("tap HUD/Present/OpenPresent", "wait 3", "tap HUD/Present/PrizeBanner/Root/Button", "wait 1");
+		Assert.Equal(prize.label, Text("HUD/Prize/Name"));
+		Assert.Equal("0", Text("HUD/CommonScreen/Coins/Text"));
+		Assert.Contains("PrizeCostume {costumeId=" + prize.id + ", Equipped=True}", Do("tap HUD/Prize/Equip", "tap HUD/Prize/Back", "wait 1"));
+		Assert.Equal(HUDManager.Screen.GameOver, HUDManager.instance.GetCurrentScreen());
+		Assert.Null(Commands.Find(GO + "Banners/PrizeBanner"));
+		GameData.Load();
+		Assert.True(GameData.GetCostumeAvailable(prize.index) && GameData.GetDriver() == prize.driver && GameData.GetCostume(prize.driver) == prize.index);
+		Assert.Equal(0, GameData.GetTotalCoinCount());
 	}
 
 	[Fact]
