@@ -68,6 +68,8 @@ public static class MissionsSystem {
 				desc = Translation.Format("missions." + m.stat, m.target),
 				onComplete = () => {
 					state.done[slot] = true;
+					if (Array.IndexOf(state.done, false) < 0)
+						Analytics.CompletedAssignedMissions();
 					BrakesMissions.AwardCoins(m.coins);
 					GameData.Save();
 					DoPendingRankUps();
@@ -83,6 +85,7 @@ public static class MissionsSystem {
 		onRankUpNotification(new CompletionStubContainer {
 			desc = Translation.Format("missions.rankup", state.rank + 2),
 			onComplete = () => {
+				Analytics.ClaimedRewardForMissions();
 				state.rank++;
 				Assign();
 				GameData.Save();
@@ -90,7 +93,24 @@ public static class MissionsSystem {
 		});
 	}
 
+	/// <summary>The current rank, counted from 1.</summary>
+	public static int GetRank() { return state.rank + 1; }
+
+	/// <summary>A mission of the current rank as the completion popup words it, with whether it is done
+	/// or how far along it is; empty past the last rank.</summary>
+	public static string Describe(int slot) {
+		Mission m = Get(slot);
+		if (m == null)
+			return string.Empty;
+		string desc = Translation.Format("missions." + m.stat, m.target);
+		long progress = state.assigned ? GetStat(m.stat) - state.start[slot] : 0;
+		if (state.done[slot] || progress >= m.target)
+			return Translation.Format("missions.done", desc);
+		return Translation.Format("missions.progress", desc, progress, m.target);
+	}
+
 	static void Assign() {
+		Analytics.RequestedNewMissions();
 		state.assigned = true;
 		rankUpNotified = false;
 		for (int i = 0; i < PER_RANK; i++) {

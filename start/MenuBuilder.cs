@@ -50,7 +50,11 @@ public static class MenuBuilder
 		GameScene.GoTo(settings, "MoreGames", HUDManager.Screen.MoreGames);
 		GameScene.GoTo(settings, "Credits", HUDManager.Screen.Credits);
 		GameScene.GoTo(GameScene.Screen(hud, HUDManager.Screen.Credits), "Back", HUDManager.Screen.Settings);
-		GameScene.Back(GameScene.Screen(hud, HUDManager.Screen.Missions));
+		Transform missions = GameScene.Screen(hud, HUDManager.Screen.Missions);
+		foreach (string line in new[] { "Rank", "Mission0", "Mission1", "Mission2" })
+			Label(missions, line);
+		Add<MissionsScreen>(missions, null);
+		GameScene.Back(missions);
 		GameScene.Back(GameScene.Screen(hud, HUDManager.Screen.IAPShop));
 
 		Transform more = Add<DraranorScreen>(hud, "MoreGames").transform;

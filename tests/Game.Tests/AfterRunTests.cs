@@ -179,11 +179,15 @@ public class AfterRunTests
 		foreach (string stat in new[] { "runs", "distance", "coins" })
 			MissionsSystem.Stats[stat] = 100000;
 		int coins = GameData.GetTotalCoinCount();
-		Do("tap " + GO + "Compass", "wait 1", "tap HUD/Missions/Back", "wait 1");
+		Do("tap " + GO + "Compass", "wait 1");
+		Assert.Equal("Play 3 runs: done", Text("HUD/Missions/Mission0"));
+		Do("tap HUD/Missions/Back", "wait 1");
 		for (int i = 1; i <= 4; i++) {
 			Assert.Equal(i < 4 ? "Mission Complete!" : "Rank Up!", Text(GO + "MissionCompletePopup/Panel/Title"));
-			Do("tap " + GO + "MissionCompletePopup/Panel/Buttons/Button0", "wait 1");
+			string errors = Do("tap " + GO + "MissionCompletePopup/Panel/Buttons/Button0", "wait 1");
 			Assert.Equal(coins + 20 * Math.Min(i, 3), GameData.GetTotalCoinCount());
+			Assert.Equal(i == 3, errors.Contains("CustomEvent CompletedAssignedMissions"));
+			Assert.Equal(i == 4, errors.Contains("CustomEvent ClaimedRewardForMissions") && errors.Contains("CustomEvent RequestedNewMissions"));
 		}
 		Assert.Null(Commands.Find(GO + "MissionCompletePopup"));
 		Assert.Contains("\"rank\":1,", PlayerPrefs.GetString("GameData"));

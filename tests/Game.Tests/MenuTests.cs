@@ -74,6 +74,9 @@ public class MenuTests
 		string[] screens = run.output.Split("scene ");
 		Assert.Contains("hud Settings", screens[1]);
 		Assert.Contains("hud Missions", screens[2]);
+		// No missions are assigned before a run starts with missions allowed.
+		foreach (string line in new[] { "Rank: Rank 1", "Mission0: Play 3 runs: 0/3", "Mission1: Travel 1000 m in total: 0/1000", "Mission2: Collect 20 coins: 0/20" })
+			Assert.Contains("HUD/Missions/" + line + "\n", screens[2]);
 		Assert.Contains("hud PowerupSelectScreen", screens[3]);
 		Assert.Contains("hud Game", screens[4]);
 		Assert.DoesNotContain("[Exception]", run.errors);
