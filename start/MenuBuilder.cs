@@ -55,7 +55,11 @@ public static class MenuBuilder
 			Label(missions, line);
 		Add<MissionsScreen>(missions, null);
 		GameScene.Back(missions);
-		GameScene.Back(GameScene.Screen(hud, HUDManager.Screen.IAPShop));
+		// One row per pack is copied from this one by AllPacksScreen.
+		Transform shop = GameScene.Screen(hud, HUDManager.Screen.IAPShop);
+		Label(Button(shop, "Packs/Pack").transform, "Name");
+		Label(shop, "Packs/Pack/Price");
+		GameScene.Back(shop);
 
 		Transform more = Add<DraranorScreen>(hud, "MoreGames").transform;
 		Button(more, "Back", "Back");

@@ -136,6 +136,27 @@ public class PackTests
 	}
 
 	[Fact]
+	public void TheOffersShopListsEveryPackAndATapOpensItFromTheMenu() {
+		Boot();
+		Do("wait 3", Splash, "wait 2");
+		BrakesMissions.AddStat("offer_armor_free");
+		GameData.travelledDistance = 0;
+		foreach (string pack in new[] { "pack.starter", "pack.explorer" }) {
+			BrakesOffers.ShowAnOffer(new DynamicDialog(HUDManager.instance.transform.Find("DynamicDialog")), (text, dismiss) => { }, on => { });
+			string shown = Do("tap HUD/DynamicDialog/Panel/Buttons/Button1", "wait 1", "screen");
+			Assert.Contains("hud IAPShop", shown);
+			foreach (string line in new[] { "pack.christmas3/Name: Christmas Pack", "pack.starter/Price: $2.99", "pack.explorer/Name: Explorer Pack", "pack.explorer/Price: $3.99" })
+				Assert.Contains("HUD/IAPShop/Packs/" + line + "\n", shown);
+			shown = Do("tap HUD/IAPShop/Packs/" + pack, "wait 1", "tap HUD/PackScreen/Buy", "wait 1", "screen", "tap HUD/PackScreen/Back");
+			Assert.Contains("hud MainMenu", shown);
+			Assert.Contains("HUD/PackScreen/TransactionStatus/Text: Purchase failed", shown);
+			Assert.Contains("[StoreManager] RequestProductPayment " + pack + ": failed, unpaid", errors.ToString());
+		}
+		Assert.False(GameData.GetVehicleAvailable(5) || GameData.GetVehicleAvailable(12));
+		NoException();
+	}
+
+	[Fact]
 	public void PackDioramaPutsTheThemePacksVehiclesAndCostumesInItsSlots() {
 		Boot();
 		PackPreviewObject display = new GameObject("PackDisplay").AddComponent<PackPreviewObject>();
