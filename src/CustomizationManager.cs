@@ -22,6 +22,8 @@ public class CustomizationManager : MonoBehaviour {
 		exiting = false;
 		vehicleScreen = transform.Find("VehicleScreen").gameObject;
 		costumeScreen = transform.Find("CostumeScreen").gameObject;
+		transform.Find("Vehicles").GetComponent<Button>().onClick.AddListener(() => SetState(State.Vehicles));
+		transform.Find("Costumes").GetComponent<Button>().onClick.AddListener(() => SetState(State.Costumes));
 		transform.Find("Back").GetComponent<Button>().onClick.AddListener(() => {
 			exiting = true;
 			SceneManager.LoadScene(2);

@@ -29,7 +29,8 @@ public static class GarageScene
 		}
 		Add<VehicleScreen>(ui, "VehicleScreen");
 		Add<CostumeScreen>(ui, "CostumeScreen");
-		Button(ui, "Back", "Back");
+		foreach (string b in new[] { "Vehicles", "Costumes", "Back" })
+			Button(ui, b, b);
 		Add<CustomizationManager>(ui, null);
 	}
 

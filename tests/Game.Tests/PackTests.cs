@@ -197,6 +197,26 @@ public class PackTests
 	}
 
 	[Fact]
+	public void TheGaragesCostumesButtonBrowsesCostumesAndTheEquippedOneRidesNext() {
+		string data = StartRun.NewDataFolder();
+		Boot(false, data);
+		GameData.AddDistanceFromAds(100);
+		GameData.Save();
+		Boot(false, data);
+		string shown = Do("wait 3", Splash, "wait 2", "tap HUD/MainMenu/Main/ButtonRow/Garage/Play", "wait 3", "tap CustomizationManager/Costumes", "wait 1", "screen");
+		Assert.Contains("CustomizationManager/CostumeScreen/Name: Costume 0", shown);
+		Assert.DoesNotContain("VehicleScreen", shown);
+		const string next = "tap CustomizationManager/CostumeScreen/Next", select = "tap CustomizationManager/CostumeScreen/Select";
+		Assert.Equal("", Do(next, select));
+		Assert.Contains("no active, interactable button at CustomizationManager/CostumeScreen/Select", Do(next, select));
+		Assert.Contains("VehicleScreen/Name: Vehicle 0", Do("tap CustomizationManager/Vehicles", "screen"));
+		Do("tap CustomizationManager/Back", "wait 3", "tap HUD/MainMenu/Main/ButtonRow/Start2/Play", "wait 3");
+		Costume worn = GameManager.instance.playerVehicle.GetComponentInChildren<Costume>();
+		Assert.True(GameData.GetDriver() == 1 && worn.transform.GetChild(1).gameObject.activeSelf);
+		NoException();
+	}
+
+	[Fact]
 	public void PhotoModeOrbitCameraTurnsZoomsAndPansWithTouches() {
 		Boot();
 		Assert.Contains("hud Screenshot", Do("wait 3", Splash, "wait 2", "tap HUD/MainMenu/Landing/Play", "wait 5", "tap HUD/Game/Screenshot", "wait 1", "screen"));
