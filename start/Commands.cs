@@ -79,7 +79,7 @@ public static class Commands
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>The player's vehicle hits the nearest obstacle of the road ahead, as the physics would report it.</summary>
+	/// <summary>The player's vehicle hits the nearest obstacle further down the road (along its sections), as the physics would report it.</summary>
 	static void Crash(TextWriter output) {
 		Vehicle vehicle = GameManager.instance != null ? GameManager.instance.playerVehicle : null;
 		if (vehicle == null) {
@@ -89,8 +89,11 @@ public static class Commands
 		Collider nearest = null;
 		float nearestAhead = float.MaxValue;
 		foreach (BoxCollider c in UnityEngine.Object.FindObjectsOfType<BoxCollider>()) {
-			float ahead = Vector3.Dot(c.transform.position - vehicle.transform.position, vehicle.transform.forward);
-			if (c.enabled && ahead > 0f && ahead < nearestAhead && c.GetComponentInParent<WorldSection>() != null) {
+			WorldSection section = c.GetComponentInParent<WorldSection>();
+			if (section == null)
+				continue;
+			float ahead = Vector3.Dot(c.transform.position - vehicle.transform.position, section.transform.forward);
+			if (c.enabled && ahead > 0f && ahead < nearestAhead) {
 				nearest = c;
 				nearestAhead = ahead;
 			}

@@ -159,8 +159,8 @@ public class RunTests
 	}
 
 	[Fact]
-	public void ACrashShowsCrashedThenThePresentWhenOneIsDue() {
-		StartRun run = Start(StartRun.NewDataFolder(), "wait 5", "crash", "wait 1", "screen", "wait 2", "screen");
+	public void ASteeredCarCrashesThenShowsCrashedThenThePresentWhenOneIsDue() {
+		StartRun run = Start(StartRun.NewDataFolder(), "wait 5", "touch 900 500", "wait 2", "release", "wait 1", "crash", "wait 1", "screen", "wait 2", "screen");
 		Assert.Contains("CustomEvent VehicleCrash {section=Section(Clone)", run.errors);
 		string[] screens = run.output.Split("scene 2");
 		Assert.Contains("hud Crashed", screens[1]);
