@@ -117,8 +117,6 @@ public static class GameData {
 		data.coins += coinsCollected;
 		BrakesMissions.AddStat("runs");
 		MissionsSystem.AddStat("distance", (long)travelledDistance);
-		MissionsSystem.AddStat("thrown", (long)thrownDistance);
-		MissionsSystem.AddStat("coins", coinsCollected);
 		if (data.trialRuns > 0 && --data.trialRuns == 0 && data.vehicle == data.trialVehicle && !GetVehicleAvailable(data.trialVehicle))
 			data.vehicle = data.trialPrev;
 	}

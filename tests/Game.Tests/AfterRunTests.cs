@@ -176,7 +176,7 @@ public class AfterRunTests
 			GameData.travelledDistance = 10;
 			GameData.ApplySessionStats();
 		});
-		foreach (string stat in new[] { "runs", "distance", "coins" })
+		foreach (string stat in new[] { "runs", "distance" })
 			MissionsSystem.Stats[stat] = 100000;
 		int coins = GameData.GetTotalCoinCount();
 		Do("tap " + GO + "Compass", "wait 1");

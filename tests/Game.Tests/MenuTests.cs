@@ -75,7 +75,7 @@ public class MenuTests
 		Assert.Contains("hud Settings", screens[1]);
 		Assert.Contains("hud Missions", screens[2]);
 		// No missions are assigned before a run starts with missions allowed.
-		foreach (string line in new[] { "Rank: Rank 1", "Mission0: Play 3 runs: 0/3", "Mission1: Travel 1000 m in total: 0/1000", "Mission2: Collect 20 coins: 0/20" })
+		foreach (string line in new[] { "Rank: Rank 1", "Mission0: Play 3 runs: 0/3", "Mission1: Travel 1000 m in total: 0/1000", "Mission2: Play 5 runs: 0/5" })
 			Assert.Contains("HUD/Missions/" + line + "\n", screens[2]);
 		Assert.Contains("hud PowerupSelectScreen", screens[3]);
 		Assert.Contains("hud Game", screens[4]);
