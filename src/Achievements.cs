@@ -22,7 +22,7 @@ public static class Achievements
 
 	public static void SetProgress( int id, float progress )
 	{
-		dirty[ id ] = ( Achievements.progress[ id ] < progress );
+		dirty[ id ] |= ( Achievements.progress[ id ] < progress );
 		Achievements.progress[ id ] = progress;
 	}
 
@@ -62,6 +62,7 @@ public static class Achievements
 		foreach ( GameCenter_GPGSConfig.Achievement data in achievements )
 		{
 			if (!dirty[data.id]) continue ;
+			dirty[data.id] = false;
 			if (string.IsNullOrEmpty(data.gpgsID)) continue ;
 			UnityEngine.Social.ReportProgress( data.gpgsID, progress[data.id] * 100.0f, null );
 		}

@@ -394,7 +394,7 @@ public static class Analytics
 	{
 		// Packs the truncated x into the high 32 bits and y into the low 32 bits so a single long
 		// carries both. For example, x=3 and y=5 give (3 << 32) | 5 = 12884901893.
-		long position64 = ((long)position.x << 32) | (long)position.y;
+		long position64 = ((long)position.x << 32) | (uint)(int)position.y;
 		GoogleAnalyticsV4 instance = GoogleAnalyticsV4.getInstance();
 		if(instance != null)
 		{

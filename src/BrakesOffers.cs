@@ -68,8 +68,8 @@ public class BrakesOffers {
 			new DraranorMessages.Popup.ButtonInfo(new DraranorMessages.ImageInfo(OFFERS_DIRECTORY + "ad",true), delegate {
 				// 20 is the reward count passed to the mediation layer; with the "Seconds" reward
 				// it becomes the ad duration set on the ability.
-				ShowPopupRewardAd(onAdReward, "Home_Screen", "Seconds", 20);
-				IncrementStat(statFreeID);
+				if (ShowPopupRewardAd(onAdReward, "Home_Screen", "Seconds", 20))
+					IncrementStat(statFreeID);
 			}),
 		};
 		condition = delegate {

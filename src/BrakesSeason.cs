@@ -95,7 +95,7 @@ public class BrakesSeason : SeasonsObjectBase
 			{
 				DraranorMessages.Popup popup = new DraranorMessages.Popup();
 				popup.head = notificationTitle;
-				popup.body = ( notificationBody == "t9n:common.newthemeforseason" || notificationBody == "t9n:common.newthemeforever" ) ? Translation.Format( notificationBody.Substring( 4 ), Translation.Get( themeForSeason.themeUIname ) ) : notificationBody;
+				popup.body = themeForSeason != null && ( notificationBody == "t9n:common.newthemeforseason" || notificationBody == "t9n:common.newthemeforever" ) ? Translation.Format( notificationBody.Substring( 4 ), Translation.Get( themeForSeason.themeUIname ) ) : notificationBody;
 				popup.icon.url = notificationIcon;
 				popup.icon.sdf = notificationIconSdf;
 				popup.icon.color = notificationColor;

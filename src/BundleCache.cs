@@ -397,6 +397,9 @@ public class BundleCache {
 			DownloadNext(item, OnDownloadComplete);
 			item += gap;
 		}
+		if (neededItems == 0) {
+			SendCompletionResult(true);
+		}
 	}
 	
 	

@@ -65,9 +65,8 @@ public class DeepLinks
 			return null;
 		}
 		for (var i = 0; i < queryPieces.Length; i += 2) {
-			// A repeated key throws ArgumentException, which the UriFormatException catch does not
-			// handle.
-			queryDictionary.Add(queryPieces[i], queryPieces[i + 1]);
+			// A repeated key keeps its last value.
+			queryDictionary[queryPieces[i]] = queryPieces[i + 1];
 		}
 		return queryDictionary;
 	}

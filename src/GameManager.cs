@@ -130,11 +130,12 @@ public class GameManager : MonoBehaviour
     vehicleLayer = LayerMask.NameToLayer("Vehicle");
     hamsterLayer = LayerMask.NameToLayer("HamsterBall");
     destructibleLayer = LayerMask.NameToLayer("Destructible");
-    // The counter is static and outlives scene loads, so it is zeroed here and
-    // vehicle-destructible collisions are switched back on, so a disable left over from the last
+    // The counter is static and outlives scene loads, so it is zeroed here and vehicle- and
+    // hamster-destructible collisions are switched back on, so a disable left over from the last
     // scene can't carry into this one.
     collisionDisableCount = 0;
     Physics.IgnoreLayerCollision(vehicleLayer, destructibleLayer, false);
+    Physics.IgnoreLayerCollision(hamsterLayer, destructibleLayer, false);
 
     // If no save data is in memory, load it and send the player back to scene 0; nothing below
     // runs, so instance stays unset for this object.
@@ -560,11 +561,11 @@ public class GameManager : MonoBehaviour
         }
       }
 
-      ConfigureNextScene(changeTheme);
-      // The old index is read after ConfigureNextScene may have changed the theme. On low-memory
+      // The old index is read before ConfigureNextScene may change the theme. On low-memory
       // devices the previous skybox is unloaded and the current theme's section meshes are
       // dropped.
       int oldTheme = ThemeInfo.currentIndex;
+      ConfigureNextScene(changeTheme);
 
       if (ShopManager.instance != null)
         ShopManager.instance.CleanUp();
@@ -581,7 +582,7 @@ public class GameManager : MonoBehaviour
         WorldBuilder.ThemeTearDown();
         WorldBuilder.UnloadSectionMeshes(ThemeInfo.currentIndex);
       } else {
-        SkyboxRenderer.LoadFromResources(oldTheme, true, null);
+        SkyboxRenderer.LoadFromResources(ThemeInfo.currentIndex, true, null);
       }
 
       SceneManager.LoadScene(scene);

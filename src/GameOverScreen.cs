@@ -465,11 +465,9 @@ public class GameOverScreen : MonoBehaviour
 				BrakesReplayManager.NotifyOnGameEnd();
 			wasChallengingReplay = BrakesReplayManager.ChallengingReplay();
 
-			state = State.Missions;
+			state = State.Revive;
 		}
 
-		// Nothing in this class sets state to Revive, so this branch only runs if something
-		// outside sets it.
 		if(state == State.Revive) {
 			if(reviveAdQueued) {
 				ShowReviveAd();
@@ -513,9 +511,9 @@ public class GameOverScreen : MonoBehaviour
 
 		GameData.ResetSessionStats();
 
-		// The first time through, missions are skipped and Main is entered directly. Later times
-		// through, or watching a replay, wait for mission and rank-up popups first.
-		state = wasWatchingReplay || hasBeenEnabled ? State.Missions : State.Main;
+		// A watched replay enters Main directly the first time through. Other runs, and later times
+		// through, wait for mission and rank-up popups first.
+		state = !wasWatchingReplay || hasBeenEnabled ? State.Missions : State.Main;
 		if(state == State.Missions) {
 			if(MissionsSystem.Allowed()) {
 				MissionsSystem.DoPendingMissionCompletes();

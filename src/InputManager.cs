@@ -90,12 +90,13 @@ public class InputManager : MonoBehaviour
 
         if (!steering)
         {
-            // The d-pad overwrites the accumulated value, and values within 0.2 are kept as is
+            // A pressed d-pad overwrites the accumulated value; values within 0.2 leave it as is
             // without setting steering, so they fall through to the stick and Straighten.
-            steeringInputValue = Gamepad.GetAxis(Gamepad.Axis.D_PAD_X);
+            float dpadInput = Gamepad.GetAxis(Gamepad.Axis.D_PAD_X);
 
-            if (Mathf.Abs(steeringInputValue) > 0.2f)
+            if (Mathf.Abs(dpadInput) > 0.2f)
             {
+                steeringInputValue = dpadInput;
                 if (steeringInputValue < 0)
                 {
                     TurnLeft();

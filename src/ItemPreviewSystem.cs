@@ -167,7 +167,7 @@ public class ItemPreviewSystem : MonoBehaviour
             RenderTexture.active = targettex;
         }
         // A poolable object goes back to its pool after capture, so callers must not keep it.
-        temp.Release();
+        RenderTexture.ReleaseTemporary(temp);
 
         ItemPreviewObject iis;
         if (obj.TryGet<ItemPreviewObject>(out iis))

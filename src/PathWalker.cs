@@ -33,6 +33,8 @@ public class PathWalker : MonoBehaviour {
             // activation.
             if (index == path.Length) {
                 gameObject.SetActive(false);
+                if (onPathComplete != null)
+                    onPathComplete();
             }
         }
     }

@@ -143,7 +143,7 @@ public class Pivot : MonoBehaviour
                 {
                     // Proportional step, so the motion slows as it nears the target. An axis stops
                     // once within 0.01 degrees.
-                    retVal[i] = diff * Time.deltaTime;
+                    retVal[i] = diff * Time.deltaTime * targetSpeed;
                 }
             }
             else

@@ -104,6 +104,7 @@ public class Splash : MonoBehaviour
 		while (!bundlesInited) { yield return null; }
 	
 		sceneLoad = SceneManager.LoadSceneAsync(nextScene);
+		sceneLoad.allowSceneActivation = false;
 
 		while (!skyboxLoaded) { yield return null; }
 

@@ -162,12 +162,13 @@ public class UILayoutGroupTween : MonoBehaviour
 
             padding = Vector4.MoveTowards(padding, targetPadding, speed * Time.deltaTime);
 
-            // set the RectOffset from the processed vector
+            // set the RectOffset from the processed vector, each side rounded toward its target so
+            // a step below one pixel still moves it
             layout.padding = new RectOffset(
-                (int)padding.x,
-                (int)padding.y,
-                (int)padding.z,
-                (int)padding.w);
+                target.padding.left - (int)(targetPadding.x - padding.x),
+                target.padding.right - (int)(targetPadding.y - padding.y),
+                target.padding.top - (int)(targetPadding.z - padding.z),
+                target.padding.bottom - (int)(targetPadding.w - padding.w));
 
             rested = false;
         }

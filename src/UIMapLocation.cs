@@ -39,8 +39,8 @@ public class UIMapLocation : MonoBehaviour
     {
         // A destroyed Unity object compares equal to null. The callback may arrive after this
         // location has been destroyed.
-        if (this == null) return;
         imagesLoading--;
+        if (this == null) return;
         // The 2x2 size is a placeholder that LoadImage replaces with the real image dimensions.
         Texture2D tex = new Texture2D(2, 2);
         tex.LoadImage(bytes);
@@ -72,9 +72,8 @@ public class UIMapLocation : MonoBehaviour
             yield break;
         }
         bytes = ((TextAsset)request.asset).bytes;
-        // Two loads of the same uncached name can both get here. The second Add then throws on the
-        // duplicate key.
-        data.Add(str, bytes);
+        // Two loads of the same uncached name can both get here; the second stores the same bytes.
+        data[str] = bytes;
         onLoaded(bytes);
     }
 

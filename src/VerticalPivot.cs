@@ -86,11 +86,11 @@ public class VerticalPivot : MonoBehaviour
 
             if (Input.GetMouseButton(0))
             {
+                // Counts frames held inside dragRect; the drag steers only after more than 3,
+                // so taps do not tilt. Held outside it, the drag ends and the speed eases off.
                 if( !( dragRect.GetScreenRect( canvas ).Contains( Input.mousePosition ) ) )
-                    return;
-
-                    // Counts frames held inside dragRect; the drag steers only after more than 3,
-                    // so taps do not tilt.
+                    holdTimer = 0;
+                else
                     holdTimer = holdTimer + 1;
             }
             

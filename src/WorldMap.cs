@@ -620,11 +620,6 @@ public class WorldMap : MonoBehaviour
 
         state = State.Free;
 
-        if (openLocation != -1)
-        {
-            OpenMapLocation(openLocation);
-        }
-
         if (GameData.GetTravelledDistanceTotal() > GameData.GetAppliedDistanceTotal() && // played distance isn't updated on map yet
             GameData.GetAppliedDistanceTotal() < ThemeMapDatabase.instance.GetFurthestDistance()) // didn't find the end of maps yet
         {
@@ -634,6 +629,12 @@ public class WorldMap : MonoBehaviour
         else
         {
             CreateInitialState();
+        }
+
+        // Opened after the initial state, which picks the current theme's location.
+        if (openLocation != -1)
+        {
+            OpenMapLocation(openLocation);
         }
 
         continueBtnObj.SetActive(false);

@@ -171,17 +171,18 @@ public class AfterRunTests
 
 	[Fact]
 	public void MissionPopupsShowOneAfterAnotherAndOkGivesTheReward() {
+		int coins = 0;
 		Over(() => {
 			GameData.SetPresentCollected();
-			GameData.travelledDistance = 10;
+			GameData.travelledDistance = 1000;
 			GameData.ApplySessionStats();
+			MissionsSystem.StartRound();
+			foreach (string stat in new[] { "runs", "distance" })
+				MissionsSystem.Stats[stat] = 100000;
+			coins = GameData.GetTotalCoinCount();
 		});
-		foreach (string stat in new[] { "runs", "distance" })
-			MissionsSystem.Stats[stat] = 100000;
-		int coins = GameData.GetTotalCoinCount();
-		Do("tap " + GO + "Compass", "wait 1");
-		Assert.Equal("Play 3 runs: done", Text("HUD/Missions/Mission0"));
-		Do("tap HUD/Missions/Back", "wait 1");
+		// The run's own game-over screen shows them, before its banners.
+		Assert.Null(Commands.Find(GO + "Banners/MissionsBanner"));
 		for (int i = 1; i <= 4; i++) {
 			Assert.Equal(i < 4 ? "Mission Complete!" : "Rank Up!", Text(GO + "MissionCompletePopup/Panel/Title"));
 			string errors = Do("tap " + GO + "MissionCompletePopup/Panel/Buttons/Button0", "wait 1");
@@ -191,6 +192,27 @@ public class AfterRunTests
 		}
 		Assert.Null(Commands.Find(GO + "MissionCompletePopup"));
 		Assert.Contains("\"rank\":1,", PlayerPrefs.GetString("GameData"));
+		Do("tap " + GO + "Compass", "wait 1");
+		Assert.Equal("Play 5 runs: 0/5", Text("HUD/Missions/Mission0"));
+	}
+
+	[Fact]
+	public void AnOfferedReviveSpendsItsCoinsAndRestartsTheRun() {
+		try {
+			Over(() => {
+				GameData.SetPresentCollected();
+				GameData.AddPresentCoins(20);
+				RemoteSettings.SetForTest("revives", true);
+				GameOverScreen.forceReviveOffer = true;
+			});
+			Assert.Equal("Revive?", Text(GO + "ReviveDialog/Panel/Title"));
+			Do("tap " + GO + "ReviveDialog/Panel/Buttons/Button1", "wait 1");
+			Assert.Equal(HUDManager.Screen.ReviveStart, HUDManager.instance.GetCurrentScreen());
+			Assert.Equal(0, GameData.GetTotalCoinCount());
+		} finally {
+			RemoteSettings.SetForTest("revives", null);
+			GameOverScreen.forceReviveOffer = false;
+		}
 	}
 
 	[Fact]

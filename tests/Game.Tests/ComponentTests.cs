@@ -231,6 +231,11 @@ public class ComponentTests
 			states += group.padding.top + "/" + group.spacing + " ";
 		}
 		Assert.Equal("20/30 0/0 20/30 0/0 ", states);
+		// Under a pixel a frame, the padding still grows to its target.
+		tween.speed = 30f;
+		tween.Play();
+		EngineHost.Run(1f);
+		Assert.Equal(20, group.padding.top);
 	}
 
 	[Fact]
@@ -278,9 +283,13 @@ public class ComponentTests
 		walker.path[1].position = new Vector3(5f, 0f, 5f);
 		walker.moveSpeed = 10f;
 		walker.facingSpeed = 720f;
+		bool complete = false;
+		walker.onPathComplete = () => complete = true;
 		EngineHost.Run(0.2f);
 		Assert.True(Near(new Vector3(0f, 0.01f, 2f), walker.transform.position));
+		Assert.False(complete);
 		EngineHost.Run(2f);
+		Assert.True(complete);
 		Assert.False(walker.gameObject.activeSelf);
 		Assert.Equal(Vector3.zero, walker.transform.position);
 	}

@@ -138,6 +138,12 @@ public class MapTests
 		Commands.Run("tap " + Content + "Location3/Icon", TextWriter.Null);
 		RectTransform view = (RectTransform)GameManager.instance.worldMap.transform.Find("Canvas/Area/Viewport");
 		Assert.Equal(view.TransformPoint(view.rect.center), Label("Location3").transform.parent.parent.position);
+
+		// Opened at a location, as the shop's Back does, its Play plays there.
+		GameManager.instance.worldMap.gameObject.SetActive(false);
+		GameManager.instance.worldMap.OpenMap(2);
+		GameManager.instance.worldMap.transform.Find("Canvas/Menu/Panel/Options/Play").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(2, ThemeInfo.currentIndex);
 	}
 
 	[Fact]

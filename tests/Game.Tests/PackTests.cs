@@ -263,5 +263,16 @@ public class PackTests
 		EngineHost.SetAxis("Mouse Y", -5);
 		EngineHost.Run(0.2f);
 		Assert.Equal(330f, tilt.transform.localEulerAngles.x, 2);
+		// Held on past the drag area, the drag ends and its speed eases off.
+		tilt.blockingObject.SetActive(false);
+		tilt.lerpSpeed = 60f;
+		EngineHost.SetAxis("Mouse Y", -0.5f);
+		EngineHost.Run(0.1f);
+		EngineHost.SetTouch(new Vector2(900, 900));
+		EngineHost.Step();
+		float x = tilt.transform.localEulerAngles.x;
+		Assert.True(x > 330.5f);
+		EngineHost.Run(0.2f);
+		Assert.Equal(x, tilt.transform.localEulerAngles.x, 2);
 	}
 }

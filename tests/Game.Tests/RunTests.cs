@@ -141,9 +141,13 @@ public class RunTests
 		EngineHost.Run(0.25f);
 		Assert.True(InputManager.steeringInputValue < -0.4f);
 		Assert.True(car.transform.forward.x < -0.01f);
+		// Let go, the value eases back at a quarter of full lock a second.
 		EngineHost.ReleaseTouch();
 		EngineHost.Run(0.25f);
-		Assert.Equal(0f, InputManager.steeringInputValue);
+		float eased = InputManager.steeringInputValue;
+		Assert.True(eased < -0.4f);
+		EngineHost.Run(0.4f);
+		Assert.InRange(InputManager.steeringInputValue, eased + 0.09f, eased + 0.11f);
 		EngineHost.SetTouch(new Vector2(800, 900));
 		EngineHost.Run(1);
 		Assert.Equal(1f, InputManager.steeringInputValue);

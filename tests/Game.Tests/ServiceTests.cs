@@ -114,6 +114,8 @@ public class ServiceTests
 			Assert.Equal("roads bundle".Length, cache.GetRemainingDownloadSize());
 			Assert.True(Download(cache));
 			Assert.True(cache.IsReady());
+			// With nothing left to fetch the caller still hears back.
+			Assert.True(Download(cache));
 			Assert.DoesNotContain("b/android/cars", server.asked);
 			Assert.NotNull(cache.LoadBundleSync("cars"));
 			Assert.Equal("roads bundle", Encoding.UTF8.GetString(cache.LoadDataSync("android/roads")));
@@ -194,6 +196,10 @@ public class ServiceTests
 		Assert.Contains("not signed in", first);
 		Assert.Empty(Reported(again));
 		Assert.Equal(new[] { "gpgs.vehicles.10" }, Reported(more));
+		// A rise stays due for the report even if set again before it.
+		Achievements.SetProgress("best.500", true);
+		Achievements.SetProgress("best.500", true);
+		Assert.Equal(new[] { "gpgs.best.500" }, Reported(Errors(Achievements.ReportAll)));
 		Assert.True(Achievements.GetProgress("vehicles.10") > 0.1f);
 		Assert.Contains("[Social] LoadAchievements", Errors(Achievements.Refresh));
 		Assert.Equal(0f, Achievements.GetProgress("vehicles.10"));

@@ -12,7 +12,7 @@ namespace UnityEngine {
 
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height);
 
-		/// <summary>Frees the (absent) GPU memory; the object stays usable.</summary>
-		public void Release() { }
+		/// <summary>Hands a GetTemporary texture back; nothing is pooled here.</summary>
+		public static void ReleaseTemporary(RenderTexture temp) { }
 	}
 }
