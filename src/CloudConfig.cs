@@ -23,10 +23,10 @@ public class CloudConfig
 			configCache.FetchCachedText(MASTER_CACHEFILE_NAME, txt => {
 				if (txt != null)
 				{
-					CloudConfig tmp = new CloudConfig(txt);
-					if (tmp.valid)
+					CloudConfig config = new CloudConfig(txt);
+					if (config.valid)
 					{
-						current = tmp;
+						current = config;
 						GetCurrent(callback);
 						return ;
 					}
@@ -44,8 +44,8 @@ public class CloudConfig
 		configCache.FetchText(MASTER_CACHEFILE_NAME, main_uri, txt => {
 			if (txt != null)
 			{
-				CloudConfig tmp = new CloudConfig(txt);
-				if (tmp.valid) current = tmp;
+				CloudConfig config = new CloudConfig(txt);
+				if (config.valid) current = config;
 			}
 			callback(current);
 		});

@@ -57,10 +57,10 @@ public class DeepLinks
 	private static Dictionary<string, System.Action<string, Dictionary<string, object>>> registeredDeeplinkTypes = new Dictionary<string, System.Action<string, Dictionary<string, object>>>();
 	private static Dictionary<string, object> GetQueryArguments(string query) {
 		var queryDictionary = new Dictionary<string, object>();
-		char[] delimeters = { '=', '&', ';' };
+		char[] delimiters = { '=', '&', ';' };
 		// Splitting on '=' and separators alike means pairs are found by position, e.g. "a=1&b=2"
 		// gives a→1, b→2; a value holding '=' shifts the pairs.
-		var queryPieces = query.Split(delimeters);
+		var queryPieces = query.Split(delimiters);
 		if (queryPieces.Length % 2 != 0) {
 			return null;
 		}

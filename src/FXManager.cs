@@ -136,16 +136,16 @@ public class FXManager : MonoBehaviour {
 		var velocity = fx.velocityOverLifetime;
 		velocity.enabled = true;
 
-		var modules = new ParticleSystem.MinMaxCurve[] { velocity.x, velocity.y, velocity.z };
+		var curves = new ParticleSystem.MinMaxCurve[] { velocity.x, velocity.y, velocity.z };
 
 		for (int i = 0; i < 3; i++) {
 			// Only the max of each axis curve is set, taken from the matching component of force.
-			modules[i].constantMax = force[i];
+			curves[i].constantMax = force[i];
 		}
 
-		velocity.x = modules[0];
-		velocity.y = modules[1];
-		velocity.z = modules[2];
+		velocity.x = curves[0];
+		velocity.y = curves[1];
+		velocity.z = curves[2];
 
 		return fx;
 	}
@@ -154,15 +154,15 @@ public class FXManager : MonoBehaviour {
 		var velocityModule = pSystem.velocityOverLifetime;
 		// A fresh curve is used, so existing velocity-over-lifetime settings on the system are
 		// replaced, not added to.
-		var modules = new ParticleSystem.MinMaxCurve();
+		var curve = new ParticleSystem.MinMaxCurve();
 
-		modules.constantMax += velocity.x;
-		velocityModule.x = modules;
+		curve.constantMax += velocity.x;
+		velocityModule.x = curve;
 
-		modules.constantMax = velocity.y;
-		velocityModule.y = modules;
+		curve.constantMax = velocity.y;
+		velocityModule.y = curve;
 
-		modules.constantMax = velocity.z;
-		velocityModule.z = modules;
+		curve.constantMax = velocity.z;
+		velocityModule.z = curve;
 	}
 }

@@ -426,8 +426,8 @@ public class GameManager : MonoBehaviour
   public void StartGame()
   {
     // Fetch camera target transform
-    Transform vehicleBody = playerVehicle.transform.Find("Body/CamTarget");
-    playerVehicle.camTarget = vehicleBody;
+    Transform camTarget = playerVehicle.transform.Find("Body/CamTarget");
+    playerVehicle.camTarget = camTarget;
 
     // Get cockpit camera position
     Transform cockpitRef = playerVehicle.transform.Find("Body/CockpitCameraPosition");
@@ -436,7 +436,7 @@ public class GameManager : MonoBehaviour
     GameObject mainCamera = Instantiate(cameraManagerPrefab, cameraSpawnPos, cameraSpawnRot);
     CameraManager cam = mainCamera.GetComponent<CameraManager>();
     cam.myVehicle = playerVehicle;
-    cam.target = vehicleBody;
+    cam.target = camTarget;
     cam.cockpitPosition = cockpitRef;
     cam.transform.position = cameraSpawnPos;
     cam.transform.rotation = cameraSpawnRot;

@@ -536,38 +536,38 @@ public class GameOverScreen : MonoBehaviour
 	/// bypasses only the distance checks, not cost, replay or cooldown.
 	/// </summary>
 	private bool ShouldOfferRevive() {
-		bool negativeContition = false;
+		bool negativeCondition = false;
 
 		// Don't do it if it's disabled
-		negativeContition |= !CloudSettings.GetBoolean("revives", false);
+		negativeCondition |= !CloudSettings.GetBoolean("revives", false);
 
-		negativeContition |= hasBeenEnabled;
+		negativeCondition |= hasBeenEnabled;
 
 		// Don't do it if it's too expensive
-		negativeContition |= GameData.GetTotalCoinCount() < COINS_FOR_REVIVE;
+		negativeCondition |= GameData.GetTotalCoinCount() < COINS_FOR_REVIVE;
 
 		// Don't do it if they've already got revive offered
-		negativeContition |= reviveAdQueued;
+		negativeCondition |= reviveAdQueued;
 
 		// Don't do it if they're running on a ghost
-		negativeContition |= wasChallengingReplay || wasWatchingReplay;
+		negativeCondition |= wasChallengingReplay || wasWatchingReplay;
 
 		if(!forceReviveOffer) {
-			negativeContition |= GameData.GetTravelledDistanceTotal() < float.Epsilon;
+			negativeCondition |= GameData.GetTravelledDistanceTotal() < float.Epsilon;
 
-			negativeContition |= GameData.travelledDistance < 500f;
+			negativeCondition |= GameData.travelledDistance < 500f;
 
 			// The run must beat 75% of the best distance or exceed 2000. For example, with a best
 			// of 3000 a run needs more than 2250; with a best of 1000, a run of 600 passes because
 			// 600 > 750 is false but the 500 floor is met... it must still beat 750, so 600 fails.
-			negativeContition |= !(GameData.travelledDistance > GameData.GetTravelledDistanceMax() * 0.75f || GameData.travelledDistance > 2000f);
+			negativeCondition |= !(GameData.travelledDistance > GameData.GetTravelledDistanceMax() * 0.75f || GameData.travelledDistance > 2000f);
 		}
 
 		// timesSinceLastRevive is 0 right after a revive or a declined offer, which blocks
 		// back-to-back offers. UpdateState raises it again once the revive step is passed.
-		negativeContition |= timesSinceLastRevive == 0;
+		negativeCondition |= timesSinceLastRevive == 0;
 
-		return !negativeContition;
+		return !negativeCondition;
 	}
 
 	private void ShowRevivePopup() {
@@ -776,8 +776,8 @@ public class GameOverScreen : MonoBehaviour
 				  () => {
 					CheckOutOtherGame(data);
 				},
-				(nonUsed) => {
-					nonUsed.SetFillState(Translation.Format("gameoverscreen.get", xp.game));
+				(promoBanner) => {
+					promoBanner.SetFillState(Translation.Format("gameoverscreen.get", xp.game));
 					return true;
 				}
 			);

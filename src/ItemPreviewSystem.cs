@@ -102,7 +102,7 @@ public class ItemPreviewSystem : MonoBehaviour
         return RenderTexture.GetTemporary(size, size, 16, RenderTextureFormat.ARGB32);
     }
 
-    void ConfigureCaptureRig(GameObject obj, float xOffset = 0, float y0ffset = 0)
+    void ConfigureCaptureRig(GameObject obj, float xOffset = 0, float yOffset = 0)
     {
         // Any earlier preview still under the spawn point goes back to its pool, so one render
         // never includes two objects.
@@ -123,7 +123,7 @@ public class ItemPreviewSystem : MonoBehaviour
         // distance cameraZ. For example, a side of 4 with margin 0.2 at distance 8 gives
         // 2*atan(2.2/8), about 30.7°.
         this.camera.fieldOfView = 2.0f * Mathf.Atan((maxSideLen / 2 + renderEdgeWidth) / cameraZ) * Mathf.Rad2Deg;
-        this.camera.transform.localPosition = new Vector3(xOffset, y0ffset, cameraZ);
+        this.camera.transform.localPosition = new Vector3(xOffset, yOffset, cameraZ);
         this.camera.enabled = true;
     }
 
@@ -169,10 +169,10 @@ public class ItemPreviewSystem : MonoBehaviour
         // A poolable object goes back to its pool after capture, so callers must not keep it.
         RenderTexture.ReleaseTemporary(temp);
 
-        ItemPreviewObject iis;
-        if (obj.TryGet<ItemPreviewObject>(out iis))
+        ItemPreviewObject previewObject;
+        if (obj.TryGet<ItemPreviewObject>(out previewObject))
         {
-            iis.Release();
+            previewObject.Release();
         }
 
         spritesBeingCreated--;

@@ -31,7 +31,7 @@ public class PackPreviewObject : MonoBehaviour
                 /* If it's not a vehicle, it's an item */
                 var costumeItem = Array.Find(
                     CostumeInfoSet.instance.data,
-                    vi => vi.GetId() == pack.productIDs[i]);
+                    costume => costume.GetId() == pack.productIDs[i]);
 
                 if (costumeItem != null)
                 {
@@ -41,9 +41,9 @@ public class PackPreviewObject : MonoBehaviour
         }
     }
 
-    private Transform SpawnVehicleForDiorama(int id)
+    private Transform SpawnVehicleForDiorama(int index)
     {
-        var prefab = VehicleInfoSet.instance.data[id].LoadPrefab();
+        var prefab = VehicleInfoSet.instance.data[index].LoadPrefab();
         var vehicle = Instantiate(prefab, transform);
 
         vehicle.transform.localPosition = Vector3.zero;
@@ -70,13 +70,13 @@ public class PackPreviewObject : MonoBehaviour
         return vehicle.transform;
     }
 
-    private Transform SpawnCostumeForDiorama(int id)
+    private Transform SpawnCostumeForDiorama(int index)
     {
-        var costume = CostumeInfoSet.instance.data[id];
+        var costume = CostumeInfoSet.instance.data[index];
         var driverType = (costume.driver == 0) ? ItemPreviewSystem.ItemType.MaleCostume : ItemPreviewSystem.ItemType.FemaleCostume;
         // The costume's driver value of 0 selects the male preview pool and any other value
         // selects the female pool.
-        var preview = ItemPreviewSystem.instance.GetPreviewObject(driverType, id);
+        var preview = ItemPreviewSystem.instance.GetPreviewObject(driverType, index);
 
         /* We have to disable movement for the vehicle item scene */
         preview.GetComponent<Pivot>().enabled = false;

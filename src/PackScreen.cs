@@ -554,19 +554,18 @@ public class PackScreen : MonoBehaviour
 		EnableInteraction (!isTransacting);
 		transactionStatus.SetActive (false);
 
-		bool alreadyOwnsPack = false;
+		bool anyItemLocked = false;
 		float totalCost = 0;
-		// The name is inverted: true means some price is missing, and then savings are hidden.
-		bool currentlyShowingPrices = packPrice <= 0;
+		// When some price is missing, savings are hidden.
+		bool anyPriceMissing = packPrice <= 0;
 		for (int i = 0; i < packContents.Length; i++) {
-			// The name is inverted: this becomes true when any item is still locked, meaning the
-			// pack is not fully owned.
-			alreadyOwnsPack |= !packContents [i].unlocked;
-			currentlyShowingPrices |= packContents[i].price <= 0;
+			// Any item still locked means the pack is not fully owned.
+			anyItemLocked |= !packContents [i].unlocked;
+			anyPriceMissing |= packContents[i].price <= 0;
 			totalCost += packContents [i].price;
 		}
 
-		if (!currentlyShowingPrices)
+		if (!anyPriceMissing)
 		{
 			// Savings percentage. Items costing 10 and 5 with a pack price of 12 give
 			// (15-12)/15*100 = 20.
@@ -576,9 +575,9 @@ public class PackScreen : MonoBehaviour
 			savingsText.text = string.Empty;
 		}
 
-		transactionStatusText.text = !alreadyOwnsPack ? Translation.Get ("pack.alreadyowned") : string.Empty;
-		ToggleTransactionStatusText (!alreadyOwnsPack);
-		if (alreadyOwnsPack && StoreManager.IsTransactionDeferred (currentPack.productID)) {
+		transactionStatusText.text = !anyItemLocked ? Translation.Get ("pack.alreadyowned") : string.Empty;
+		ToggleTransactionStatusText (!anyItemLocked);
+		if (anyItemLocked && StoreManager.IsTransactionDeferred (currentPack.productID)) {
 			transactionStatusText.text = Translation.Get ("iap.transactiondeferred");
 			ToggleTransactionStatusText (true);
 			buyBtn.gameObject.SetActive (false);

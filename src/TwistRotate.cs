@@ -6,7 +6,7 @@ public class TwistRotate : MonoBehaviour
 
 	private Transform xForm;
 
-	private Vector2 v2;
+	private Vector2 touchDelta;
 
 	// Use this for initialization
 	void Awake ()
@@ -20,10 +20,10 @@ public class TwistRotate : MonoBehaviour
 		if (Input.touchCount < 2)
 			return;
 
-		v2 = Input.GetTouch(0).position - Input.GetTouch(1).position;
+		touchDelta = Input.GetTouch(0).position - Input.GetTouch(1).position;
 		// Angle of the line between the two touches from Atan2, in degrees (-180..180), scaled by
 		// rotationScale.
-		float angle = Mathf.Atan2(v2.y, v2.x) * Mathf.Rad2Deg;
+		float angle = Mathf.Atan2(touchDelta.y, touchDelta.x) * Mathf.Rad2Deg;
 
 		xForm.localEulerAngles = new Vector3(0, 0, angle * rotationScale);
 	}

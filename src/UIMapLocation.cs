@@ -53,18 +53,18 @@ public class UIMapLocation : MonoBehaviour
         plateImage2.enabled = true;
     }
 
-    private static IEnumerator LoadTextureAsync(string str, Action<byte[]> onLoaded)
+    private static IEnumerator LoadTextureAsync(string plateName, Action<byte[]> onLoaded)
     {
         imagesLoading++;
         // On a cache hit, the callback runs synchronously inside the coroutine, and the counter
         // drops again at once.
-        if(data.TryGetValue(str, out byte[] bytes))
+        if(data.TryGetValue(plateName, out byte[] bytes))
         {
             onLoaded(bytes);
             yield break;
         }
         // Plates are stored as TextAsset bytes under a .png name and decoded by hand in OnLoaded.
-        ResourceRequest request = Resources.LoadAsync<TextAsset>(string.Format("{0}/Map/Plates/{1}.png", Global.ResourceRoot, str));
+        ResourceRequest request = Resources.LoadAsync<TextAsset>(string.Format("{0}/Map/Plates/{1}.png", Global.ResourceRoot, plateName));
         yield return request;
         if (request.asset == null)
         {
@@ -73,7 +73,7 @@ public class UIMapLocation : MonoBehaviour
         }
         bytes = ((TextAsset)request.asset).bytes;
         // Two loads of the same uncached name can both get here; the second stores the same bytes.
-        data[str] = bytes;
+        data[plateName] = bytes;
         onLoaded(bytes);
     }
 

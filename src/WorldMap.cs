@@ -449,13 +449,13 @@ public class WorldMap : MonoBehaviour
     float GetRoadProgression(int nodeIndex, float distance)
     {
         float unlockDistance = locations[nodeIndex].unlockDistance;
-        float nextTheme = locations[nodeIndex + 1].unlockDistance;
+        float nextUnlockDistance = locations[nodeIndex + 1].unlockDistance;
 
         // Fraction of this location's road covered at the given distance. For example, with unlock
         // 1000, next 3000 and distance 1500, this is 500 / 2000 = 0.25. Clamp01 pins distances
         // outside the segment to 0 or 1. The caller must pass a nodeIndex that has a next
         // location.
-        float roadProg = (distance - unlockDistance) / (nextTheme - unlockDistance);
+        float roadProg = (distance - unlockDistance) / (nextUnlockDistance - unlockDistance);
 
         return Mathf.Clamp01(roadProg);
     }
@@ -660,7 +660,7 @@ public class WorldMap : MonoBehaviour
         imageFillRequests.Clear();
 
         int location = currentLocationIndex;
-        ThemeMapDatabase.MapLocation stuff = locations[currentLocationIndex];
+        ThemeMapDatabase.MapLocation locationInfo = locations[currentLocationIndex];
 
         var vehicles = VehicleInfoSet.instance.GetThemeLocationVehicles(location);
         var costumes = CostumeInfoSet.instance.GetThemeLocationCostumes(location);
@@ -669,7 +669,7 @@ public class WorldMap : MonoBehaviour
         // the update animates.
         bool locked = GameData.GetTravelledDistanceTotal() < locations[index].unlockDistance;
 
-        locationPostcardMenu.Show(stuff, vehicles, costumes, locked, state == State.Free, location);
+        locationPostcardMenu.Show(locationInfo, vehicles, costumes, locked, state == State.Free, location);
     }
 
     void CreateImageFillRequest(int index, ItemPreviewSystem.ItemType type, bool secretShader, Action<Sprite> onComplete)
