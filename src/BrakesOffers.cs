@@ -391,9 +391,7 @@ public class BrakesOffers {
 
 			// The current run distance is added again, which doubles it; e.g. 1500 travelled adds
 			// another 1500. A fixed 25 coins comes with it.
-			var dis = GameData.travelledDistance;
-
-			GameData.AddDistanceFromAds(dis);
+			GameData.AddDistanceFromAds(GameData.travelledDistance);
 
 			haveDoubledDistance = true;
 

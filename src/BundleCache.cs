@@ -263,8 +263,7 @@ public class BundleCache {
 	/// Marks the item downloading now so DownloadNext skips it while the request is in flight.
 	/// </summary>
 	DraranorHttp FetchToCache(int item, System.Action<int, DraranorHttp, bool> onCompletion) {
-		string httpRequest = sourceUri + items[item].source;
-		DraranorHttp req = DraranorHttp.Request("GET", httpRequest);
+		DraranorHttp req = DraranorHttp.Request("GET", sourceUri + items[item].source);
 		items[item].downloading = true;
 		req.onResponse = (DraranorHttp http) => {
 			items[item].downloading = false;

@@ -168,8 +168,7 @@ public class CloudConfig
 			{
 				string uri = cfg.bundleRootUri + "android.json";
 				configCache.FetchText(BUNDLE_CACHEFILE_NAME, uri, txt => {
-					string bundleRootUri = cfg.bundleRootUri;
-					callback(bundleRootUri, DraranorKey.GetVerifiedString(txt));
+					callback(cfg.bundleRootUri, DraranorKey.GetVerifiedString(txt));
 				});
 			}
 		});

@@ -48,7 +48,7 @@ public class CoinPresentScreen : MonoBehaviour
 
         CommonScreen.instance.endScreenfade.SetActive( false );
 		
-		present = Instantiate( coinPresentObj ) as GameObject;
+		present = Instantiate( coinPresentObj );
 		// OpenPresent has no caller in this class; the present's AE_SendMessage receiver is
 		// pointed at this object.
 		present.GetComponentInChildren< AE_SendMessage >( ).reciever = gameObject;

@@ -10,7 +10,7 @@ public class DebugGraph : MonoBehaviour
 	public static DebugGraph GetInstance() {
 		if (!instance) {
 			GameObject go = new GameObject("DebugGraph");
-			DebugGraph dg = go.AddComponent<DebugGraph>();
+			go.AddComponent<DebugGraph>();
 		}
 		return instance;
 	}

@@ -114,7 +114,7 @@ public class FilledPath2D : MonoBehaviour
         }
 
         RefreshPositions();
-        float length = (float)totalLength * fillAmt;
+        float length = totalLength * fillAmt;
 
         for (int i = 0; i < positions.Length - 1; i++)
         {

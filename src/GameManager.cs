@@ -222,8 +222,7 @@ public class GameManager : MonoBehaviour
     // Create armor effects
     Transform bodyRef = playerVehicle.transform.Find("Body/Mesh/Body");
     GameObject armorRoot = Instantiate(armorEffectsPrefab, bodyRef.position, bodyRef.rotation);
-    ArmorEffectsController aec = armorRoot.GetComponent<ArmorEffectsController>();
-    aec.SetScale(bodyRef);
+    armorRoot.GetComponent<ArmorEffectsController>().SetScale(bodyRef);
 
     // Missile launcher
     Transform fireRateRef = playerVehicle.transform.Find("Body/Weapons/Launcher_Ref");
@@ -232,7 +231,7 @@ public class GameManager : MonoBehaviour
 
     // Light machine gun
     Transform lmgRateRef = playerVehicle.transform.Find("Body/Weapons/LMG_Ref");
-    GameObject MG = (GameObject)Instantiate(LMGPrefab, lmgRateRef.transform.position, lmgRateRef.transform.rotation);
+    GameObject MG = Instantiate(LMGPrefab, lmgRateRef.transform.position, lmgRateRef.transform.rotation);
     Transform[] mounts = lmgRateRef.GetComponentsInChildren<Transform>();
     foreach (Transform t in mounts)
     {
@@ -373,10 +372,10 @@ public class GameManager : MonoBehaviour
 
   public void CreatUIVehicle(int carIndex, bool showCrate)
   {
-    currentUIVehicleRoot = Instantiate(UIVehiclePrefab, transform.position, transform.rotation) as GameObject;
+    currentUIVehicleRoot = Instantiate(UIVehiclePrefab, transform.position, transform.rotation);
     Transform vehicleRoot = currentUIVehicleRoot.transform.Find("VehicleRoot");
     GameObject carPrefab = VehicleInfoSet.instance.data[carIndex].LoadPrefab();
-    currentUICar = Instantiate(carPrefab, vehicleRoot.position, vehicleRoot.rotation) as GameObject;
+    currentUICar = Instantiate(carPrefab, vehicleRoot.position, vehicleRoot.rotation);
     currentUICar.transform.parent = vehicleRoot;
 
     // Assign UI layer
@@ -703,7 +702,6 @@ public class GameManager : MonoBehaviour
   // Instantiate ghost based on VehicleInfo
   public GameObject CreateGhost(Object prefab)
   {
-    GameObject ghost = (GameObject)Object.Instantiate(prefab, instance.spawnPos, Quaternion.identity);
-    return ghost;
+    return (GameObject)Object.Instantiate(prefab, instance.spawnPos, Quaternion.identity);
   }
 }

@@ -113,7 +113,7 @@ public class IntroController : MonoBehaviour
         for (int i = 0; i < numRoadSections; i++)
         {
             sections[i] = new SectionLink();
-            sections[i].mySection = (GameObject)GameObject.Instantiate(thisRoadSection, Vector3.zero, Quaternion.identity);
+            sections[i].mySection = GameObject.Instantiate(thisRoadSection, Vector3.zero, Quaternion.identity);
             sections[i].mySection.name = thisRoadSection.name;
             sections[i].mySection.transform.parent = transform;
             sections[i].mySection.transform.localPosition = new Vector3(0, 0, nextPosition);

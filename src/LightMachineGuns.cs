@@ -32,7 +32,7 @@ public class LightMachineGuns : MonoBehaviour
 
     public void AttachGunToMount(Transform mount)
     {
-        GameObject gunObject = (GameObject)Instantiate(gunPrefab, mount.position, mount.rotation);
+        GameObject gunObject = Instantiate(gunPrefab, mount.position, mount.rotation);
         gunObject.transform.parent = mount;
         gunObject.GetComponent<AE_DisableObject>().theObject = baseObject;
         gunList.Add(gunObject.GetComponent<MachineGun>());

@@ -19,7 +19,7 @@ public class LoopStickingVolume : MonoBehaviour {
 			normalAverage -= transform.TransformDirection( normal );
 		}
 		
-		normalAverage /= (float)normals.Length;
+		normalAverage /= normals.Length;
 		normalAverage.Normalize(); 
 	}
 

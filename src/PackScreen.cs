@@ -72,7 +72,7 @@ public class PackScreen : MonoBehaviour
 				bonusCoins = ci.bonusCoins;
 				// A costume with driver 0 is previewed as ItemType 0; every other driver is
 				// previewed as ItemType 1.
-				ItemPreviewSystem.ItemType previewType = (ItemPreviewSystem.ItemType)((int)ci.driver == 0 ? 0 : 1);
+				ItemPreviewSystem.ItemType previewType = (ItemPreviewSystem.ItemType)(ci.driver == 0 ? 0 : 1);
 				itemImage = ItemPreviewSystem.instance.CreateItemSprite (previewType, itemIndex);
 				IsUnlocked = () => { return GameData.GetCostumeAvailable (itemIndex); };
 				break;
@@ -388,8 +388,7 @@ public class PackScreen : MonoBehaviour
 			packContentTabs [i].gameObject.SetActive (i < packContents.Length);
 			if (!packContentTabs [i].gameObject.activeSelf)
 				continue;
-			int pos = i;
-			packContentTabs [i].Show (packContents [pos], GetPackContentItemClickHandler (packContents [pos]));
+			packContentTabs [i].Show (packContents [i], GetPackContentItemClickHandler (packContents [i]));
 		}
 		for (int i = 0; i < packContentTabs.Count; i++) {
 			// Uses > and not >=, so this pass disables nothing the first loop left on.

@@ -101,7 +101,7 @@ public class ScreenShotCameraController : MonoBehaviour
                 return;
 
             // store unity vec
-            Vector2 testPinchVec = (Vector2)Input.GetTouch(1).position - (Vector2)Input.GetTouch(0).position;
+            Vector2 testPinchVec = Input.GetTouch(1).position - Input.GetTouch(0).position;
 
             // bail if too small
             if(testPinchVec.sqrMagnitude <= (25 * 25))
@@ -121,7 +121,7 @@ public class ScreenShotCameraController : MonoBehaviour
         else
         {
             // calc curr gesture info
-            Vector2 currPinchVector = (Vector2)Input.GetTouch(1).position - (Vector2)Input.GetTouch(0).position;
+            Vector2 currPinchVector = Input.GetTouch(1).position - Input.GetTouch(0).position;
             // FOV scales by start spread over current spread. Example: 60 degrees at a 100 px
             // start and 200 px now gives 30, then clamped to minFOV..maxFOV.
             float currPinchVectorMag = currPinchVector.magnitude;
@@ -379,7 +379,7 @@ public class ScreenShotCameraController : MonoBehaviour
             -xForm.forward,
             out hit,
             cameraZOffset,
-            (int)collisionMask))
+            collisionMask))
         {
             currentOffset.z = -(hit.distance - cameraZCollisionBuffer);
         }

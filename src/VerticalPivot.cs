@@ -105,8 +105,7 @@ public class VerticalPivot : MonoBehaviour
                 {
                     // With no drag, speed eases toward zero by lerpSpeed * deltaTime each frame,
                     // leaving a short glide.
-                    float d = Time.deltaTime * lerpSpeed;
-                    speed = Mathf.Lerp(speed, 0, d);
+                    speed = Mathf.Lerp(speed, 0, Time.deltaTime * lerpSpeed);
                 }
 
                 else

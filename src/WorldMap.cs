@@ -129,7 +129,7 @@ public class WorldMap : MonoBehaviour
             // open shop on the selected theme
             ThemeMapDatabase.MapLocation location = locations[currentLocationIndex];
             // The shop's selected theme is the map location index, not the theme set index.
-            int shopThemeIndex = ShopManager.selectedTheme = currentLocationIndex;
+            ShopManager.selectedTheme = currentLocationIndex;
 
             if (shopType == 0)
                 VehicleShopUI.showThisVehicle = index;
@@ -281,8 +281,7 @@ public class WorldMap : MonoBehaviour
         // A 2x2 placeholder texture; LoadImage resizes it to the decoded image.
         var tex = new Texture2D(2, 2);
 
-        byte[] fileData = file.bytes;
-        tex.LoadImage(fileData);
+        tex.LoadImage(file.bytes);
 
         Rect rect = new Rect(0, 0, tex.width, tex.height);
         Vector2 origin = Vector2.zero;
@@ -304,15 +303,14 @@ public class WorldMap : MonoBehaviour
         for (int i = 0; i < mapLocations.Length; i++)
         {
             var mapNode = mapLocations[i];
-            int index = i; // capture for lambda
 
             // locations after the farthest unlocked one are locked
             mapNode.SetLocked(farthestUnlockedLocationIndex != -1, animate: false);
 
             if (farthestUnlockedLocationIndex == -1)
             {
-                var vehicles = VehicleInfoSet.instance.GetThemeLocationVehicles(index);
-                var costumes = CostumeInfoSet.instance.GetThemeLocationCostumes(index);
+                var vehicles = VehicleInfoSet.instance.GetThemeLocationVehicles(i);
+                var costumes = CostumeInfoSet.instance.GetThemeLocationCostumes(i);
 
                 int ownedCount = Array.FindAll(vehicles, vehicle => GameData.GetVehicleAvailable(vehicle.index)).Length +
                                  Array.FindAll(costumes, costume => GameData.GetCostumeAvailable(costume.index)).Length;
