@@ -597,31 +597,31 @@ public class GameManager : MonoBehaviour
   // Restart
   public void Restart(bool noAd = false, bool changeTheme = true, bool noFade = false)
   {
-    GoToScene(2, noAd, changeTheme, noFade);
+    GoToScene(BRIDGE_SCENE, noAd, changeTheme, noFade);
   }
 
   public void LoadVehicleSelectionScene(bool changeTheme = true, bool noFade = false)
   {
     CustomizationManager.openTo = CustomizationManager.State.Vehicles;
-    GoToScene(3, true, changeTheme, noFade);
+    GoToScene(SELECTION_SCENE, true, changeTheme, noFade);
   }
 
   public void LoadCostumeSelectionScene(bool changeTheme = true)
   {
     CustomizationManager.openTo = CustomizationManager.State.Costumes;
-    GoToScene(3, true, changeTheme, false);
+    GoToScene(SELECTION_SCENE, true, changeTheme, false);
   }
 
   public void LoadThemeSelectionScene(bool changeTheme = true)
   {
     CustomizationManager.openTo = CustomizationManager.State.Themes;
-    GoToScene(3, true, changeTheme, false);
+    GoToScene(SELECTION_SCENE, true, changeTheme, false);
   }
 
   public void LoadShop(ShopManager.State shopState)
   {
     ShopManager.state = shopState;
-    GoToScene(4, true, false, false);
+    GoToScene(SHOP_SCENE, true, false, false);
   }
 
   // Pause
