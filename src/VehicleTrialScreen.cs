@@ -41,7 +41,7 @@ public class VehicleTrialScreen : MonoBehaviour {
 		transform.Find("Decline").GetComponent<Button>().onClick.AddListener(() => {
 			Analytics.FreeTrial(offer, false);
 			declined = true;
-			HUDManager.instance.GoToScreen(HUDManager.Screen.GameOver);
+			GameManager.instance.Restart(false, true);
 		});
 	}
 

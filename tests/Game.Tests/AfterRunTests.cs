@@ -64,15 +64,14 @@ public class AfterRunTests
 	[Fact]
 	public void ResultsShowTheRunAndTheBestAndANewBestPaysOnce() {
 		string data = StartRun.NewDataFolder(), errors;
-		string[] s = Start(data, landing, out errors, [.. present, "screen", "tap " + GO + "BottomRowButtons/Restart", "wait 1", "tap HUD/VehicleTrial/Decline", "wait 1", "screen",
-			"tap " + GO + "BottomRowButtons/Restart", "wait 5", "crash", "wait 3", "screen", "tap " + GO + "Compass", "wait 1", "tap HUD/Missions/Back", "wait 2"]);
+		string[] s = Start(data, landing, out errors, [.. present, "screen", "tap " + GO + "BottomRowButtons/Restart", "wait 1", "tap HUD/VehicleTrial/Decline",
+			"wait 5", "crash", "wait 3", "screen", "tap " + GO + "Compass", "wait 1", "tap HUD/Missions/Back", "wait 2"]);
 		Assert.DoesNotContain("Distances/Best", s[1]);
 		Assert.Matches("Present/Text: Next present in (6h 0m|5h 59m)\n", s[1]);
-		Assert.Equal(Last(s[1]), Last(s[2]));
-		int best = Last(s[3]);
+		int best = Last(s[2]);
 		Assert.True(best > Last(s[1]));
-		Assert.Contains("Distances/Best: Best: " + best + " m", s[3]);
-		Assert.Contains("Coins/Text: 20\n", s[3]);
+		Assert.Contains("Distances/Best: Best: " + best + " m", s[2]);
+		Assert.Contains("Coins/Text: 20\n", s[2]);
 		Assert.Contains(", Equipped=False}", errors);
 		Assert.Contains("CustomEvent GameOver {type=Normal", errors);
 		Assert.Contains("CustomEvent GameOver {type=NewBestDistance", errors);
